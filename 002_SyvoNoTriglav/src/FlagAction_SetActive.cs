@@ -1,0 +1,44 @@
+using UnityEngine;
+
+namespace SyvoNo.Triglav {
+    public class FlagAction_SetActive : MonoBehaviour {	// オブジェクトのアクティブ化を設定する。
+
+        [System.Serializable]
+        public struct FlagAction_SetActive_DataSet {
+            public GameObject target;
+            public bool active;
+            /// <summary>
+            /// When true, only the direct children are switched and the target itself keeps its
+            /// state.
+            /// </summary>
+            public bool isOnlyChildren;
+        }
+
+        public FlagAction_SetActive_DataSet[] targets;
+
+
+        public void actionProc() {
+            if (targets != null && targets.Length > 0) {
+                foreach (FlagAction_SetActive_DataSet targetTrans in targets) {
+                    // The null check applies only to this whole-object branch.
+                    if (!targetTrans.isOnlyChildren) {
+                        if (targetTrans.target != null) {
+                            targetTrans.target.SetActive(targetTrans.active);
+                        }
+                    } else {
+                        // Iterating a Transform visits direct children only, not deeper ones.
+                        foreach (Transform targetChild in targetTrans.target.transform) {
+                            targetChild.gameObject.SetActive(targetTrans.active);
+                        }
+                    }
+                }
+            }
+        }
+
+        public void doSetActiveAction(FlagControllerActionType actionsType) {
+            actionProc();
+        }
+
+    }
+
+}

@@ -1,0 +1,33 @@
+using UnityEngine;
+
+namespace SyvoNo.Triglav {
+    public class FlagAction_SetEnableCollider : MonoBehaviour {	// Colliderをenableに設定する。
+
+        /// <summary>
+        /// Toggles a 2D collider's enabled flag.
+        /// </summary>
+        public struct FlagAction_SetEnableCollider_DataSet {
+            public Collider2D target;
+            public bool enable;
+        }
+
+        public FlagAction_SetEnableCollider_DataSet[] targets;
+
+        protected void actionProc() {
+            if (targets != null && targets.Length > 0) {
+                foreach (FlagAction_SetEnableCollider_DataSet targetTrans in targets) {
+                    // Null colliders are skipped.
+                    if (targetTrans.target != null) {
+                        targetTrans.target.enabled = targetTrans.enable;
+                    }
+                }
+            }
+        }
+
+        public void doSetEnableColliderAction(FlagControllerActionType actionsType) {
+            actionProc();
+        }
+
+    }
+
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+using UnityEngine.SocialPlatforms.GameCenter;
+using DG.Tweening;
+
+namespace SyvoNo.Triglav
+{
+    //--------------------------------------------------------------------------------------------------------------
+	public class GameServiceManager
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace SyvoNo.Triglav
+{
+    public class PlayerEntry : MonoBehaviour
+    {
+        public CharacterAnimationController.DirectionState direction;
+    }
+}

@@ -1,0 +1,46 @@
+using UnityEngine;
+
+namespace SyvoNo.Triglav
+{
+    public class ShufflePosition : MonoBehaviour
+    {
+        public bool isShuffleOnAwake = true;
+        public Transform[] targets;
+
+        private void Awake()
+        {
+            if (isShuffleOnAwake)
+            {
+                doShufflePosition();
+            }
+        }
+
+        /// <summary>
+        /// Swaps each target's position with a randomly chosen one; null targets and null partners
+        /// are skipped.
+        /// </summary>
+        public void doShufflePosition()
+        {
+            for (int i = 0; i < targets.Length; i++)
+            {
+                if (targets[i] != null)
+                {
+                    // The random partner can be i itself, in which case that target stays where it
+                    // was.
+                    int targetsNum = Random.Range(0, targets.Length);
+                    if (targets[targetsNum] != null)
+                    {
+                        if (targetsNum != i)
+                        {
+
+                            // 既存位置を使い回して、入れ替える
+                            var tmp = targets[targetsNum].position;
+                            targets[targetsNum].position = targets[i].position;
+                            targets[i].position = tmp;
+                        }
+                    }
+                }
+            }
+        }
+    }
+}

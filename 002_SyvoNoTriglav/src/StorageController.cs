@@ -1,0 +1,16 @@
+using UnityEngine;
+
+namespace SyvoNo.Triglav
+// MARK: Triglav-namespace
+{
+	public class StorageController : MonoBehaviour
+	{
+		/// <summary>
+		/// Hands this storage object to the storage panel as its owner.
+		/// </summary>
+		public void doOpenStorage ()
+		{
+			UIStoragePanelController.instance.doOpen(this);
+		}
+	}
+}
