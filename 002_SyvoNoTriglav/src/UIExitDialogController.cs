@@ -103,7 +103,7 @@ namespace SyvoNo.Triglav {
             if(toScene == 0) {
                 Application.Quit();
             }else {
-                cover.canvasGroupFader(true, 0.8f, Ease.OutExpo)
+                CommonHelper.canvasGroupFader(cover, true, 0.8f, Ease.OutExpo)
                     .OnComplete(() => {
                         StartCoroutine(doLoadScene(toScene));
                     })

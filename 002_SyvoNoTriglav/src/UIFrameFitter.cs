@@ -49,11 +49,11 @@ namespace SyvoNo.Triglav
 		}
 
 		/// <summary>
-		/// Fitting waits until SystemRoot reports state none, so Universe values are read only
+		/// Fitting waits until SystemRoot reports state 0 (Init), so Universe values are read only
 		/// after that.
 		/// </summary>
 		IEnumerator Start(){
-			while (SystemRoot.state != SystemRootStates.none) yield return null;
+			while (SystemRoot.state != 0) yield return null;
 			doFit ();
 		}
 

@@ -333,59 +333,59 @@ namespace SyvoNo.Triglav {
 
 					nameText.text = getItemName(itemData);
 
-					this.setupParam(itemData.duration, (baseItem != null) ? baseItem.duration : float.NegativeInfinity, "F0", this.duration_ParamRoot, this.paramColors);
+					setupParam(itemData.duration, (baseItem != null) ? baseItem.duration : float.NegativeInfinity, "F0", this.duration_ParamRoot, this.paramColors);
 
 					// These counters are read even for items with no kill or experience bonuses,
 					// so drawing needs PlayerController.instance to exist.
 					var killParam = PlayerController.instance.stats.kill;
 					var expParam = PlayerController.instance.stats.experience;
 
-					this.setupParam(itemData.damageLow, itemData.damageHigh, (baseItem != null) ? baseItem.damageLow : int.MinValue, (baseItem != null) ? baseItem.damageHigh : int.MinValue, "D", this.damage_paramRoot, this.paramColors);
+					setupParam(itemData.damageLow, itemData.damageHigh, (baseItem != null) ? baseItem.damageLow : int.MinValue, (baseItem != null) ? baseItem.damageHigh : int.MinValue, "D", this.damage_paramRoot, this.paramColors);
 
 					// Attack time is inverted: a longer time than the base item is drawn as
 					// lesser.
-					this.setupParam(itemData.attackTime, (baseItem != null) ? baseItem.attackTime : float.NegativeInfinity, 1.0f, "#0.#", this.attackSpeed_paramRoot, this.paramColors, true);
+					setupParam(itemData.attackTime, (baseItem != null) ? baseItem.attackTime : float.NegativeInfinity, 1.0f, "#0.#", this.attackSpeed_paramRoot, this.paramColors, true);
 					setupBasedOnParam(killParam, itemData.attackTime_killOn, itemData.attackTime_killOn_killMax, this.attackSpeed_killOn_paramRoot, this.paramColors, true);
 					setupBasedOnParam(expParam, itemData.attackTime_expOn, itemData.attackTime_expOn_expMax, this.attackSpeed_ExpOn_paramRoot, this.paramColors, true);
 
-					this.setupParam(itemData.range, (baseItem != null) ? baseItem.range : float.NegativeInfinity, "#0.#", this.attackRange_paramRoot, paramColors);
+					setupParam(itemData.range, (baseItem != null) ? baseItem.range : float.NegativeInfinity, "#0.#", this.attackRange_paramRoot, paramColors);
 					setupBasedOnParam(killParam, itemData.range_killOn, itemData.range_killOn_killMax, this.attackRange_killOn_paramRoot, this.paramColors);
 					setupBasedOnParam(expParam, itemData.range_expOn, itemData.range_expOn_expMax, this.attackRange_ExpOn_paramRoot, this.paramColors);
 
 
-					this.setupParam(itemData.strength, (baseItem != null) ? baseItem.strength : float.NegativeInfinity, "F0", this.strength_paramRoot, this.paramColors);
+					setupParam(itemData.strength, (baseItem != null) ? baseItem.strength : float.NegativeInfinity, "F0", this.strength_paramRoot, this.paramColors);
 					setupBasedOnParam(killParam, itemData.strength_killOn, itemData.strength_killOn_killMax, this.strength_killOn_paramRoot, this.paramColors);
 					setupBasedOnParam(expParam, itemData.strength_expOn, itemData.strength_expOn_expMax, this.strength_ExpOn_paramRoot, this.paramColors);
 
-					this.setupParam(itemData.defense, (baseItem != null) ? baseItem.defense : float.NegativeInfinity, "F0", this.defense_paramRoot, this.paramColors);
+					setupParam(itemData.defense, (baseItem != null) ? baseItem.defense : float.NegativeInfinity, "F0", this.defense_paramRoot, this.paramColors);
 					setupBasedOnParam(killParam, itemData.defense_killOn, itemData.defense_killOn_killMax, this.defense_killOn_paramRoot, this.paramColors);
 					setupBasedOnParam(expParam, itemData.defense_expOn, itemData.defense_expOn_expMax, this.defense_ExpOn_paramRoot, this.paramColors);
 
-					this.setupParam(itemData.dexterity, (baseItem != null) ? baseItem.dexterity : float.NegativeInfinity, "F0", this.dexterity_paramRoot, this.paramColors);
+					setupParam(itemData.dexterity, (baseItem != null) ? baseItem.dexterity : float.NegativeInfinity, "F0", this.dexterity_paramRoot, this.paramColors);
 					setupBasedOnParam(killParam, itemData.dexterity_killOn, itemData.dexterity_killOn_killMax, this.dexterity_killOn_paramRoot, this.paramColors);
 					setupBasedOnParam(expParam, itemData.dexterity_expOn, itemData.dexterity_expOn_expMax, this.dexterity_ExpOn_paramRoot, this.paramColors);
 
-					this.setupParam(itemData.vitality, (baseItem != null) ? baseItem.vitality : float.NegativeInfinity, "F0", this.vitality_paramRoot, this.paramColors);
+					setupParam(itemData.vitality, (baseItem != null) ? baseItem.vitality : float.NegativeInfinity, "F0", this.vitality_paramRoot, this.paramColors);
 					setupBasedOnParam(killParam, itemData.vitality_killOn, itemData.vitality_killOn_killMax, this.vitality_killOn_paramRoot, this.paramColors);
 					setupBasedOnParam(expParam, itemData.vitality_expOn, itemData.vitality_expOn_expMax, this.vitality_ExpOn_paramRoot, this.paramColors);
 
-					this.setupParam(itemData.speed, (baseItem != null) ? baseItem.speed : float.NegativeInfinity, 10.0f, "F0", this.speed_paramRoot, this.paramColors, false);
+					setupParam(itemData.speed, (baseItem != null) ? baseItem.speed : float.NegativeInfinity, 10.0f, "F0", this.speed_paramRoot, this.paramColors, false);
 					setupBasedOnParam(killParam, itemData.speed_killOn, itemData.speed_killOn_killMax, this.speed_killOn_paramRoot, this.paramColors);
 					setupBasedOnParam(expParam, itemData.speed_expOn, itemData.speed_expOn_expMax, this.speed_ExpOn_paramRoot, this.paramColors);
 
 					// Special values are scaled by 0.0416 and rounded before display, so 72 shows
 					// as 3 (72 * 0.0416 = 2.9952); the base item is scaled the same way so the
 					// colour comparison uses like units.
-					this.setupParam((Mathf.Round(itemData.special*0.0416f)), (baseItem != null) ? Mathf.Round((baseItem.special*0.0416f)) : float.NegativeInfinity, 1.0f, "F0", this.special_paramRoot, this.paramColors, true, specialNoDelayText);
+					setupParam((Mathf.Round(itemData.special*0.0416f)), (baseItem != null) ? Mathf.Round((baseItem.special*0.0416f)) : float.NegativeInfinity, 1.0f, "F0", this.special_paramRoot, this.paramColors, true, specialNoDelayText);
 					// The kill and experience maxima are divided by 0.0416 rather than multiplied,
 					// because setupBasedOnParam multiplies value by valueMax; a scaled value times
 					// the inversely scaled max gives roughly the unscaled product.
 					setupBasedOnParam(killParam, Mathf.Round(itemData.special_killOn*0.0416f), Mathf.RoundToInt(itemData.special_killOn_killMax/0.0416f), this.special_killOn_paramRoot, this.paramColors, true);
 					setupBasedOnParam(expParam, Mathf.Round(itemData.special_expOn*0.0416f), Mathf.RoundToInt(itemData.special_expOn_expMax/0.0416f), this.special_ExpOn_paramRoot, this.paramColors, true);
 
-					this.setupParam(itemData.reflect, (baseItem != null) ? baseItem.reflect : float.NegativeInfinity, 100.0f, "F0", this.reflect_paramRoot, this.paramColors, false);
+					setupParam(itemData.reflect, (baseItem != null) ? baseItem.reflect : float.NegativeInfinity, 100.0f, "F0", this.reflect_paramRoot, this.paramColors, false);
 
-					this.setupParam(itemData.leech, (baseItem != null) ? baseItem.leech : float.NegativeInfinity, 100.0f, "F0", this.leech_paramRoot, this.paramColors, false);
+					setupParam(itemData.leech, (baseItem != null) ? baseItem.leech : float.NegativeInfinity, 100.0f, "F0", this.leech_paramRoot, this.paramColors, false);
 
 					setupParam(itemData.experience_incomeAmp, (baseItem != null) ? baseItem.experience_incomeAmp : float.NegativeInfinity, 100.0f, "F0", this.experience_incomeAmp_paramRoot, this.paramColors, false);
 

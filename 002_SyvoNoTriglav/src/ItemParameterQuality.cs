@@ -1,0 +1,9 @@
+namespace SyvoNo.Triglav
+{
+    public enum ItemParameterQuality
+    {
+        Normal = 0,
+        Lesser,
+        Greater,
+    }
+}
