@@ -7,10 +7,10 @@ namespace SyvoNo.Triglav {
     /// </summary>
     public class CustomItemDropperForBoss : CustomItemDropperBase {
         public string fixedItemID = string.Empty;
-        public FlagController.FlagDataSet[] AND_FlagsPattern;
-        public FlagController.FlagDataSet[] AND_WorkFlagsPattern;
-        public FlagController.FlagDataSet[] OR_FlagsPattern;
-        public FlagController.FlagDataSet[] OR_WorkFlagsPattern;
+        public FlagController_FlagDataSet[] AND_FlagsPattern;
+        public FlagController_FlagDataSet[] AND_WorkFlagsPattern;
+        public FlagController_FlagDataSet[] OR_FlagsPattern;
+        public FlagController_FlagDataSet[] OR_WorkFlagsPattern;
         public bool isLogicInvert = false;
 
         public override void doCustonDrop() {

@@ -6,7 +6,7 @@ namespace SyvoNo.Triglav {
     /// <summary>
     /// Class FlagAction_ForceItemToInventory.
     /// </summary>
-    public class FlagAction_ForceItemToInventory : MonoBehaviour {
+    public class FlagAction_ForceItemToInventory : MonoBehaviour, FlagController.IFlagAction {
 		/// <summary>
 		/// Struct ItemDataSet
 		/// </summary>

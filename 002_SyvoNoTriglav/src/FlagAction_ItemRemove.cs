@@ -5,7 +5,7 @@ namespace SyvoNo.Triglav {
     /// <summary>
     /// The match actions run only when removeItems returns true.
     /// </summary>
-    public class FlagAction_ItemRemove : MonoBehaviour {
+    public class FlagAction_ItemRemove : MonoBehaviour, FlagController.IFlagAction {
         public ItemRemoveDataSet[] itemNameAry;
 
         [SerializeField]

@@ -5,7 +5,7 @@ namespace SyvoNo.Triglav {
     /// Opens the quick guide if one exists; there is an overload without arguments so it can be
     /// wired to a button event.
     /// </summary>
-    public class FlagAction_OpenQuickGuide : MonoBehaviour {
+    public class FlagAction_OpenQuickGuide : MonoBehaviour, FlagController.IFlagAction {
 
         private void doOpenQuickGuide () {
             if (UIQuickGuidePanelController.instance != null) {

@@ -6,7 +6,7 @@ namespace SyvoNo.Triglav
     /// <summary>
     /// Class FlagAction_SaveTutorialPlayed.
     /// </summary>
-    public class FlagAction_SaveTutorialPlayed : MonoBehaviour
+    public class FlagAction_SaveTutorialPlayed : MonoBehaviour, FlagController.IFlagAction
     {
 		/// <summary>
 		/// データを更新

@@ -5,7 +5,7 @@ namespace SyvoNo.Triglav {
 	/// <summary>
 	/// Class FlagAction_SetInventoryItemLock.
 	/// </summary>
-	public class FlagAction_SetInventoryItemLock : MonoBehaviour {
+	public class FlagAction_SetInventoryItemLock : MonoBehaviour, FlagController.IFlagAction {
 		/// <summary>
 		/// 指定アイテム名
 		/// </summary>

@@ -5,7 +5,7 @@ namespace SyvoNo.Triglav {
 	/// <summary>
 	/// Class FlagAction_TutorialPlayedToAction.
 	/// </summary>
-	public class FlagAction_TutorialPlayedToAction : MonoBehaviour {
+	public class FlagAction_TutorialPlayedToAction : MonoBehaviour, FlagController.IFlagAction {
 		/// <summary>
 		/// trueでチュートリアルがプレイされているか。
 		/// </summary>

@@ -12,7 +12,7 @@ namespace SyvoNo.Triglav
         #region Common        
         public const string commonTutorialPlayKey = "Common_TutorialPlayed";
         public const int sessionKeyLength = 40;
-        private const string commonKey = "COMMON_AES_KEY_PLACEHOLDER";
+        private const string commonKey = "COMMON_AES_KEY_PLACEHOLDER______";
         private const string storageKeyName = "Common_PlayerSharedStorage";
         public const string FirstInstallVersionKeyName = "Common_fastInstallVersion";
         private const string purchaseCompleteListKey = "Z94zbYU0Q18P2YrbZ4tJ6M2g51NQDgnA";
@@ -307,7 +307,7 @@ namespace SyvoNo.Triglav
             if (!isCallFromCreate && span2.Days >= 1)
             {
                 isTriglavTime = false;
-                Universe.instance.globalStartCoroutine(createTriglavTime());
+                Universe.GlobalStartCoroutine(createTriglavTime());
             }
 
             // The day is shifted by triglavTimeDayStartTime hours, so with 15 a time of 14:00 on

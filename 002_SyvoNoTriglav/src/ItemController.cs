@@ -336,14 +336,14 @@ namespace SyvoNo.Triglav
 			{
 				UIRoot.updateHoldPointer(base.transform as RectTransform, toutchPos, true, 1.0f);
 
-				ItemInfoRequestOwer	youbiki	= ItemInfoRequestOwer.inv;
+				ItemInfoRequestOwer	youbiki	= ItemInfoRequestOwer.Inventory;
 				if (UIShopPanelController.instance.isOpen)
 				{
-					youbiki	= ItemInfoRequestOwer.shop;
+					youbiki	= ItemInfoRequestOwer.Trade;
 				}
 				else if (UIStoragePanelController.instance.isOpen)
 				{
-					youbiki = ItemInfoRequestOwer.wearhouse;
+					youbiki = ItemInfoRequestOwer.ToStorage;
 				}
 				UIItemInfoPanelController.instance.open(itemStats.id, youbiki, slotIndex, false, _isLock);
 
@@ -496,7 +496,7 @@ namespace SyvoNo.Triglav
 					{
 						if (!_isEquip)
 						{
-							// Under the limit, the item in the conflicting slot is unequipped
+							// At the limit, the item in the conflicting slot is unequipped
 							// first. If that fails, the toggle goes back off and nothing is
 							// equipped.
 							if (UIInventoryController.instance.checkEquipCountLimit(itemStats.itemType, PlayerController.instance.playerClass))	// 装備数制限OK
@@ -521,7 +521,7 @@ namespace SyvoNo.Triglav
 							}
 							else	// 装備数制限NG
 							{
-								// When the limit is reached, the item is equipped without a
+								// Under the limit, the item is equipped without a
 								// conflict check. The toggle is reset only if equip() fails.
 								if (equip())
 								{

@@ -265,7 +265,9 @@ namespace SyvoNo.Triglav
 	
 		int getItemPrice (string itemID)
 		{
-			return 0;
+			// The price shown by setItemValue; -1 when the item is not in the list.
+			int i = getItemIndex(itemID);
+			return (i < 0) ? -1 : Mathf.RoundToInt(_itemList[i].sellPrice * _itemList[i].priceMultiplier * ((isSalePrice) ? _itemList[i].salePriceMultiplier : 1.0f));
 		}
 	
 		bool checkPrice (string itemID, long gold)

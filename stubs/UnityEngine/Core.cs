@@ -410,3 +410,16 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
     public sealed class SpaceAttribute : Attribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
 }
+
+namespace UnityEngine.Serialization
+{
+    /// <summary>Only so the namespace the game names in a using exists.</summary>
+    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
+    public sealed class FormerlySerializedAsAttribute : Attribute { public FormerlySerializedAsAttribute(string oldName) { } }
+}
+
+namespace UnityEngine.SocialPlatforms.GameCenter
+{
+    /// <summary>Only so the namespace the game names in a using exists; no Game Center here.</summary>
+    public class GameCenterPlatform { }
+}

@@ -71,6 +71,7 @@ namespace UnityEngine
             PlayerPrefs.reload();
             SceneManager.reset();
             DG.Tweening.DOTween.KillAll();
+            Purchasing.UnityPurchasing.SetPaidForTests(false);
         }
 
         public static void RegisterScene(string name, int buildIndex, Action build)
