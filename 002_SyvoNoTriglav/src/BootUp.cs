@@ -4,9 +4,10 @@ using UnityEngine.SceneManagement;
 namespace SyvoNo.Triglav
 {
     /// <summary>
-    /// Start-up of the Boot scene: records the first installed version, applies pending flag
-    /// patches to every saved character, then waits for the install check and goes on to the
-    /// character select scene, or to the licence error scene when the check failed.
+    /// Start-up of the Boot scene: records the first installed version, takes the game clock from
+    /// the server, applies pending flag patches to every saved character, then waits for the
+    /// install check and goes on to the character select scene, or to the licence error scene when
+    /// the check failed.
     /// </summary>
     [DisallowMultipleComponent]
     public class BootUp : MonoBehaviour
@@ -49,6 +50,8 @@ namespace SyvoNo.Triglav
         /// </summary>
         private void Start()
         {
+            // The game clock is taken from the server once, before anything reads it.
+            Universe.GlobalStartCoroutine(Gatekeeper.createTriglavTime());
             if (Patcher.instance != null)
             {
                 Patcher.doPatch();

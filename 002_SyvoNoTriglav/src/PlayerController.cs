@@ -173,6 +173,14 @@ namespace SyvoNo.Triglav
                 return;
             }
 
+            // A floor load moves the player to another entry: the walk and target are dropped.
+            if (FloorController.isLoading)
+            {
+                isMoving = false;
+                target = null;
+                return;
+            }
+
             updateSpecialCharge();
             updateAutoHeal();
 

@@ -169,6 +169,7 @@ namespace UnityEngine
             return all.Length > 0 ? all[0] : default(T);
         }
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
+        /// <summary>This object is always searched; below it, inactive objects only when asked.</summary>
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             List<T> list = new List<T>();
@@ -177,9 +178,11 @@ namespace UnityEngine
         }
         static void collect<T>(GameObject go, bool includeInactive, List<T> list)
         {
-            if (!includeInactive && !go.activeInHierarchy) return;
             foreach (Component c in go.m_Components) if (c is T t) list.Add(t);
-            foreach (Transform child in go.transform.m_Children) collect(child.gameObject, includeInactive, list);
+            foreach (Transform child in go.transform.m_Children)
+            {
+                if (includeInactive || child.gameObject.m_IsActive) collect(child.gameObject, includeInactive, list);
+            }
         }
         public T GetComponentInParent<T>()
         {

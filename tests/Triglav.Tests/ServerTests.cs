@@ -1,0 +1,328 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using TriglavServer;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using UnityEngine.UI;
+using Xunit;
+
+namespace SyvoNo.Triglav.Tests
+{
+    /// <summary>The server stand-in on a free port with its own data folder.</summary>
+    public sealed class ServerFixture : IDisposable
+    {
+        public readonly string folder = Path.Combine(Path.GetTempPath(), "triglav-server-" + Guid.NewGuid().ToString("N"));
+        public readonly GameServer server;
+
+        public ServerFixture()
+        {
+            server = new GameServer(GameServer.FreePort(), folder);
+            server.Start();
+        }
+
+        public void Dispose()
+        {
+            server.Stop();
+            Environment.SetEnvironmentVariable("UNITY_WEB_HOSTS", null);
+            Directory.Delete(folder, true);
+        }
+    }
+
+    /// <summary>
+    /// Jobs 17 (backup), 18 (black list, clock) and 11 (purchases) against the server and store
+    /// stand-ins, and the rules they rest on.
+    /// </summary>
+    public class ServerTests : TestBase, IClassFixture<ServerFixture>
+    {
+        private const string email = "net@example.com", pass = "secret1";
+        private readonly ServerFixture fixture;
+
+        public ServerTests(ServerFixture fixture)
+        {
+            this.fixture = fixture;
+            pointAt(fixture.server.Port);
+            // A new program: Engine.Reset does not reach the game's statics (the summary cache,
+            // the clock), which a new process starts at their defaults.
+            foreach (string name in new[] { "_characterSummarys", "isTriglavTime", "triglavTime", "triglavTimeUpdatedTime", "lastTrueTriglavTime" })
+            {
+                FieldInfo f = field(name);
+                f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+            }
+            new GameObject("Universe").AddComponent<Universe>();
+        }
+
+        public override void Dispose()
+        {
+            try
+            {
+                Assert.Empty(Engine.exceptions);
+            }
+            finally
+            {
+                base.Dispose();
+            }
+        }
+
+        private static FieldInfo field(string name)
+        {
+            return typeof(Gatekeeper).GetField(name, BindingFlags.NonPublic | BindingFlags.Static);
+        }
+
+        private static void pointAt(int port)
+        {
+            Environment.SetEnvironmentVariable("UNITY_WEB_HOSTS", "api.studio.example=127.0.0.1:" + port);
+        }
+
+        /// <summary>The server is down: the name maps to a port nobody listens on.</summary>
+        private static void serverDown()
+        {
+            pointAt(GameServer.FreePort());
+        }
+
+        private static void run(IEnumerator routine)
+        {
+            bool done = false;
+            Universe.GlobalStartCoroutine(wrap(routine, () => done = true));
+            Assert.True(Engine.RunUntil(() => done, 20f));
+        }
+
+        private static IEnumerator wrap(IEnumerator routine, Action then)
+        {
+            yield return routine;
+            then();
+        }
+
+        private static CharacterSaveData newCharacter(string name, long gold)
+        {
+            CharacterSummary summary = new CharacterSummary(name, Universe.PlayerClass.Sword, "floor00", 0, 0, 0, 0, 0, 0f);
+            Gatekeeper.saveCharacterSummary(summary);
+            CharacterSaveData data = new CharacterSaveData(Application.version, summary.id, name, Universe.PlayerClass.Sword);
+            data.gold = gold;
+            Gatekeeper.saveCharacterData(data);
+            return data;
+        }
+
+        private static int upload(string mail, string password)
+        {
+            BackupResultData r = new BackupResultData { resultCode = 99 };
+            run(Gatekeeper.uploadSavedDatas(mail, password, r));
+            return r.resultCode;
+        }
+
+        private static int download(string mail, string password)
+        {
+            BackupResultData r = new BackupResultData { resultCode = 99 };
+            run(Gatekeeper.downloadSavedDatas(mail, password, r));
+            return r.resultCode;
+        }
+
+        private static int blackList(BlackPurchaseResultSet r)
+        {
+            r.statusCode = 99;
+            run(Gatekeeper.getBlackPurchaseIDListByOnline(r));
+            return r.statusCode;
+        }
+
+        private static DateTime saveServerTime(double hoursFromNow)
+        {
+            UserCommonStatus ucs = Gatekeeper.loadUserCommonStatus();
+            ucs.lastServerTriglavTime = DateTime.Now.AddHours(hoursFromNow);
+            Gatekeeper.saveUserCommonStatus(ucs);
+            return ucs.lastServerTriglavTime;
+        }
+
+        private static void enterDebugCode(string code)
+        {
+            GameObject go = new GameObject("Debug");
+            go.AddComponent<CanvasGroup>();
+            DebugUIController debug = go.AddComponent<DebugUIController>();
+            debug.codeInput = new GameObject("Code").AddComponent<InputField>();
+            debug.onEndEnterCode(code);
+        }
+
+        // Job 17: an upload stores everything and wipes the device; a download brings it back.
+        [Fact]
+        public void BackupUploadsThenDownloadsAllSaveData()
+        {
+            CharacterSaveData data = newCharacter("Net_Anna", 250);
+            Universe.doAddCharacterSlot();
+
+            Assert.Equal(0, upload(email, pass));
+            Assert.Null(Gatekeeper.loadCharacterData(data.id));
+            Assert.Equal(1, Universe.getCharacterSlotCount());
+
+            Assert.Equal(0, download(email, pass));
+            Assert.Equal(250L, Gatekeeper.loadCharacterSummary("Net_Anna").gold);
+            Assert.Equal(250L, Gatekeeper.loadCharacterData(data.id).gold);
+            Assert.Equal(2, Universe.getCharacterSlotCount());
+        }
+
+        // The server's refusals reach the caller as its codes, and a refused upload keeps the
+        // local save.
+        [Fact]
+        public void RefusedBackupRequestsGiveTheServersCodes()
+        {
+            newCharacter("Net_Bob", 5);
+            Assert.Equal(0, upload("codes@example.com", pass));
+            newCharacter("Net_Bob", 6);
+
+            Assert.Equal(-4, upload("codes@example.com", "other"));
+            Assert.Equal(6L, Gatekeeper.loadCharacterSummary("Net_Bob").gold);
+            Assert.Equal(-4, download("codes@example.com", "other"));
+            Assert.Equal(-3, download("nobody@example.com", pass));
+        }
+
+        // Uploads are blocked for seven game days after one; the debug code lifts the block.
+        // (The backup screen, which would record the block after an upload, is not in the source.)
+        [Fact]
+        public void UploadCooldownHoldsUntilTheDebugCodeLiftsIt()
+        {
+            run(Gatekeeper.createTriglavTime());
+            Assert.True(Gatekeeper.checkEnableBackupNextUpload());
+            Gatekeeper.saveBackupNextEnableUploadDateTime();
+            Assert.False(Gatekeeper.checkEnableBackupNextUpload());
+
+            enterDebugCode("uploadunblock");
+            Assert.True(Gatekeeper.checkEnableBackupNextUpload());
+        }
+
+        // A failed upload (server down) keeps the device's save, and the copy taken just before
+        // sending is what "uploadrestore" brings back, once.
+        [Fact]
+        public void FailedUploadKeepsSaveAndDebugCodeRestoresTheCopy()
+        {
+            CharacterSaveData cleo = newCharacter("Net_Cleo", 10);
+            serverDown();
+            Assert.Equal(-13, upload(email, pass));
+            Assert.Equal(10L, Gatekeeper.loadCharacterData(cleo.id).gold);
+
+            Assert.True(Gatekeeper.removeCharacter("Net_Cleo"));
+            newCharacter("Net_Dan", 3);
+            enterDebugCode("uploadrestore");
+
+            Assert.Equal(10L, Gatekeeper.loadCharacterData(cleo.id).gold);
+            Assert.Null(Gatekeeper.loadCharacterSummary("Net_Dan"));
+            Assert.False(Gatekeeper.uploadFaildRestoreFromBackup());
+        }
+
+        // Job 18: the server's list is decrypted and matched against recorded purchases.
+        [Fact]
+        public void BlackListFromServerMatchesRecordedPurchase()
+        {
+            // The format the client decrypts: a 40 character seed, then AES text under the common
+            // key with the seed's middle 16 characters as IV.
+            string seed = Mathfx.makeRandomText(20);
+            string json = "[\"GPA.1111\",\"GPA.9999\"]";
+            string file = Path.Combine(fixture.folder, GameServer.BlackListFileName);
+            File.WriteAllText(file, seed + RijndaelDataConverter.EncryptAES256("COMMON_AES_KEY_PLACEHOLDER______", RijndaelDataConverter.makeIV(seed, 16), json));
+            Gatekeeper.addPurchaseComplete(new IAP_Manager.PurchaseCompleteDataSet("GPA.1111", "com.syvono.triglav.character_slot"));
+            BlackPurchaseResultSet list = new BlackPurchaseResultSet();
+            int status = blackList(list);
+            File.Delete(file);
+            Assert.Equal(0, status);
+            Assert.Equal(new[] { "GPA.1111", "GPA.9999" }, list.result);
+
+            List<string> matched = new List<string>();
+            Assert.True(Gatekeeper.getBlackTransactionIds(list.result.ToArray(), matched));
+            Assert.Equal(new[] { "com.syvono.triglav.character_slot" }, matched);
+        }
+
+        // No list on the server and no server at all are told apart by the status code.
+        [Fact]
+        public void BlackListFailuresGiveTheirStatusCodes()
+        {
+            Assert.Equal(-10, blackList(new BlackPurchaseResultSet()));
+            serverDown();
+            Assert.Equal(-13, blackList(new BlackPurchaseResultSet()));
+        }
+
+        // Job 18: the first start takes the time from the server's Date header, keeps it as the
+        // last server time, and the game day starts at 15:00.
+        [Fact]
+        public void GameClockIsSetFromServerDateAndTrusted()
+        {
+            run(Gatekeeper.createTriglavTime());
+
+            Assert.True(Gatekeeper.checkTriglavTime());
+            DateTime saved = Gatekeeper.loadUserCommonStatus().lastServerTriglavTime;
+            Assert.InRange((DateTime.Now - saved).TotalSeconds, -2, 5);
+            Assert.InRange((DateTime.Now.AddHours(-15) - Gatekeeper.getTriglavTime()).TotalSeconds, -2, 5);
+            Assert.True(Gatekeeper.checkTriglavTime());
+
+            // A full day since the last trusted time makes the clock untrusted again.
+            field("lastTrueTriglavTime").SetValue(null, DateTime.Now.AddHours(-25));
+            Gatekeeper.getTriglavTime();
+            Assert.False(Gatekeeper.checkTriglavTime());
+        }
+
+        // A server time saved within the last day is trusted as it is, without asking.
+        [Fact]
+        public void GameClockSavedWithinADayIsTrustedWithoutAsking()
+        {
+            DateTime saved = saveServerTime(-2);
+            run(Gatekeeper.createTriglavTime());
+            Assert.True(Gatekeeper.checkTriglavTime());
+            Assert.Equal(saved, Gatekeeper.loadUserCommonStatus().lastServerTriglavTime);
+        }
+
+        // Without the server: untrusted when no server time was ever saved, one day of grace
+        // after it, untrusted when it is ahead of the device by more than a day.
+        [Theory]
+        [InlineData(null, false)]
+        [InlineData(-30.0, true)]
+        [InlineData(50.0, false)]
+        public void GameClockTrustWithoutServerDependsOnSavedServerTime(double? savedHours, bool trusted)
+        {
+            if (savedHours.HasValue) saveServerTime(savedHours.Value);
+            serverDown();
+            run(Gatekeeper.createTriglavTime());
+            Assert.Equal(trusted, Gatekeeper.checkTriglavTime());
+        }
+
+        private static UICharacterSlotAddController slotScreen()
+        {
+            GameObject go = new GameObject("CharacterSlotAdd");
+            go.AddComponent<CanvasGroup>();
+            UICharacterSlotAddController screen = go.AddComponent<UICharacterSlotAddController>();
+            screen.responseDialog = new GameObject("Response").AddComponent<CanvasGroup>();
+            screen.responceText_complete = new GameObject("Complete").AddComponent<Text>();
+            screen.responceText_cancel = new GameObject("Cancel").AddComponent<Text>();
+            screen.responceText_failed = new GameObject("Failed").AddComponent<Text>();
+            new GameObject("IAP").AddComponent<IAP_Manager>();
+            return screen;
+        }
+
+        // Job 11: the store answers unpaid; the slot screen shows failure, nothing is granted.
+        [Fact]
+        public void UnpaidSlotPurchaseShowsFailureAndGrantsNothing()
+        {
+            UICharacterSlotAddController screen = slotScreen();
+            screen.onStartPurchaseButton();
+
+            Assert.True(screen.responceText_failed.gameObject.activeSelf);
+            Assert.False(screen.responceText_complete.gameObject.activeSelf);
+            Assert.Equal(1, Universe.getCharacterSlotCount());
+            Assert.Empty(Gatekeeper.loadPurchaseCompleteList());
+        }
+
+        // A paid slot purchase (only a test can make the store pay) adds one slot and is recorded.
+        [Fact]
+        public void PaidSlotPurchaseGrantsOneSlotAndIsRecorded()
+        {
+            UICharacterSlotAddController screen = slotScreen();
+            new GameObject("LoadScene").AddComponent<LoadSceneController>();
+            UnityPurchasing.SetPaidForTests(true);
+            screen.onStartPurchaseButton();
+            UnityPurchasing.SetPaidForTests(false);   // Engine.Reset also does, if an assert fails first
+
+            Assert.True(screen.responceText_complete.gameObject.activeSelf);
+            Assert.Equal(2, Universe.getCharacterSlotCount());
+            IAP_Manager.PurchaseCompleteDataSet record = Assert.Single(Gatekeeper.loadPurchaseCompleteList());
+            Assert.Equal("com.syvono.triglav.character_slot", record.productID);
+            Assert.StartsWith("standin.", record.transactionId);
+        }
+    }
+}
