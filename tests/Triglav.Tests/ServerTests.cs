@@ -44,13 +44,6 @@ namespace SyvoNo.Triglav.Tests
         {
             this.fixture = fixture;
             pointAt(fixture.server.Port);
-            // A new program: Engine.Reset does not reach the game's statics (the summary cache,
-            // the clock), which a new process starts at their defaults.
-            foreach (string name in new[] { "_characterSummarys", "isTriglavTime", "triglavTime", "triglavTimeUpdatedTime", "lastTrueTriglavTime" })
-            {
-                FieldInfo f = field(name);
-                f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-            }
             new GameObject("Universe").AddComponent<Universe>();
         }
 
@@ -64,11 +57,6 @@ namespace SyvoNo.Triglav.Tests
             {
                 base.Dispose();
             }
-        }
-
-        private static FieldInfo field(string name)
-        {
-            return typeof(Gatekeeper).GetField(name, BindingFlags.NonPublic | BindingFlags.Static);
         }
 
         private static void pointAt(int port)
@@ -253,7 +241,7 @@ namespace SyvoNo.Triglav.Tests
             Assert.True(Gatekeeper.checkTriglavTime());
 
             // A full day since the last trusted time makes the clock untrusted again.
-            field("lastTrueTriglavTime").SetValue(null, DateTime.Now.AddHours(-25));
+            typeof(Gatekeeper).GetField("lastTrueTriglavTime", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, DateTime.Now.AddHours(-25));
             Gatekeeper.getTriglavTime();
             Assert.False(Gatekeeper.checkTriglavTime());
         }
