@@ -440,13 +440,15 @@ namespace Triglav.Player
             return "[" + sel.GetType().Name + "] " + path;
         }
 
+        /// <summary>The control's visible texts (a shop row: name, price, sale tag).</summary>
         static string label(GameObject go)
         {
+            List<string> texts = new List<string>();
             foreach (Text t in go.GetComponentsInChildren<Text>())
             {
-                if (!string.IsNullOrEmpty(t.text)) return "  \"" + plain(t.text) + "\"";
+                if (!string.IsNullOrEmpty(t.text)) texts.Add(plain(t.text));
             }
-            return "";
+            return texts.Count > 0 ? "  \"" + string.Join(" ", texts) + "\"" : "";
         }
 
         /// <summary>The text as seen: rich-text tags (&lt;color=...&gt;) dropped, lines joined.</summary>

@@ -27,6 +27,8 @@ namespace Triglav.Player
             Console.Write(Game.start(scene));
             if (Console.IsInputRedirected) runScript();
             else runInteractive();
+            // The end of the input quits the game as its own quit does (PlayerPrefs are written).
+            if (!Engine.quitRequested) Application.Quit();
             return 0;
         }
 

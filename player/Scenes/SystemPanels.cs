@@ -309,7 +309,7 @@ namespace Triglav.Player
             picture.SetActive(false);
             p.picture_paramRoot = picture;
             p.experience_incomeAmp_paramRoot = param(t, "ExperienceIncome", "%");
-            p.vitality_Charge_paramRoot = param(t, "Heal", "%");
+            p.vitality_Charge_paramRoot = param(t, "Heal");
             p.experience_paramRoot = param(t, "Experience");
             p.gold_paramRoot = param(t, "Gold");
             p.nonParamText_paramRoot = param(t, "Note");

@@ -60,7 +60,8 @@ namespace UnityEngine
                 }
             }
         }
-        public static void Quit() { Debug.Log("Application.Quit"); Engine.onQuit(); }
+        /// <summary>As Unity does on quitting, PlayerPrefs are written to disk first.</summary>
+        public static void Quit() { Debug.Log("Application.Quit"); PlayerPrefs.Save(); Engine.onQuit(); }
         public static void OpenURL(string url) { Debug.Log("Application.OpenURL " + url); }
     }
 

@@ -12,21 +12,8 @@ namespace DG.Tweening
 {
     public delegate void TweenCallback();
 
-    /// <summary>DOTween's eases, in DOTween's order.</summary>
-    public enum Ease
-    {
-        Unset, Linear,
-        InSine, OutSine, InOutSine,
-        InQuad, OutQuad, InOutQuad,
-        InCubic, OutCubic, InOutCubic,
-        InQuart, OutQuart, InOutQuart,
-        InQuint, OutQuint, InOutQuint,
-        InExpo, OutExpo, InOutExpo,
-        InCirc, OutCirc, InOutCirc,
-        InElastic, OutElastic, InOutElastic,
-        InBack, OutBack, InOutBack,
-        InBounce, OutBounce, InOutBounce
-    }
+    /// <summary>The eases the game names (DOTween's default is OutQuad).</summary>
+    public enum Ease { Unset, Linear, OutQuad, InExpo, OutExpo, OutBack }
 
     public abstract class Tween
     {
@@ -316,112 +303,19 @@ namespace DG.Tweening
         }
     }
 
-    /// <summary>DOTween's ease equations on normalized time (overshoot 1.70158, elastic period 0.3).</summary>
+    /// <summary>DOTween's ease equations on normalized time (overshoot 1.70158).</summary>
     static class EaseFormulas
     {
-        const float Overshoot = 1.70158f;
-        const double PiOver2 = Math.PI / 2, TwoPi = Math.PI * 2;
-
         internal static float evaluate(Ease ease, float t)
         {
-            double s = Overshoot;
             switch (ease)
             {
                 case Ease.Linear: return t;
-                case Ease.InSine: return (float)(-Math.Cos(t * PiOver2) + 1);
-                case Ease.OutSine: return (float)Math.Sin(t * PiOver2);
-                case Ease.InOutSine: return (float)(-0.5 * (Math.Cos(Math.PI * t) - 1));
-                case Ease.InQuad: return t * t;
-                case Ease.Unset:
-                case Ease.OutQuad: return -t * (t - 2);
-                case Ease.InOutQuad:
-                    t *= 2;
-                    if (t < 1) return 0.5f * t * t;
-                    t -= 1;
-                    return -0.5f * (t * (t - 2) - 1);
-                case Ease.InCubic: return t * t * t;
-                case Ease.OutCubic: t -= 1; return t * t * t + 1;
-                case Ease.InOutCubic:
-                    t *= 2;
-                    if (t < 1) return 0.5f * t * t * t;
-                    t -= 2;
-                    return 0.5f * (t * t * t + 2);
-                case Ease.InQuart: return t * t * t * t;
-                case Ease.OutQuart: t -= 1; return -(t * t * t * t - 1);
-                case Ease.InOutQuart:
-                    t *= 2;
-                    if (t < 1) return 0.5f * t * t * t * t;
-                    t -= 2;
-                    return -0.5f * (t * t * t * t - 2);
-                case Ease.InQuint: return t * t * t * t * t;
-                case Ease.OutQuint: t -= 1; return t * t * t * t * t + 1;
-                case Ease.InOutQuint:
-                    t *= 2;
-                    if (t < 1) return 0.5f * t * t * t * t * t;
-                    t -= 2;
-                    return 0.5f * (t * t * t * t * t + 2);
                 case Ease.InExpo: return t == 0 ? 0 : (float)Math.Pow(2, 10 * (t - 1));
                 case Ease.OutExpo: return t == 1 ? 1 : (float)(-Math.Pow(2, -10 * t) + 1);
-                case Ease.InOutExpo:
-                    if (t == 0) return 0;
-                    if (t == 1) return 1;
-                    t *= 2;
-                    if (t < 1) return (float)(0.5 * Math.Pow(2, 10 * (t - 1)));
-                    return (float)(0.5 * (-Math.Pow(2, -10 * (t - 1)) + 2));
-                case Ease.InCirc: return (float)-(Math.Sqrt(1 - t * t) - 1);
-                case Ease.OutCirc: t -= 1; return (float)Math.Sqrt(1 - t * t);
-                case Ease.InOutCirc:
-                    t *= 2;
-                    if (t < 1) return (float)(-0.5 * (Math.Sqrt(1 - t * t) - 1));
-                    t -= 2;
-                    return (float)(0.5 * (Math.Sqrt(1 - t * t) + 1));
-                case Ease.InElastic:
-                {
-                    if (t == 0) return 0;
-                    if (t == 1) return 1;
-                    double p = 0.3, s0 = p / TwoPi * Math.Asin(1 / s), u = t - 1;
-                    return (float)-(s * Math.Pow(2, 10 * u) * Math.Sin((u - s0) * TwoPi / p));
-                }
-                case Ease.OutElastic:
-                {
-                    if (t == 0) return 0;
-                    if (t == 1) return 1;
-                    double p = 0.3, s0 = p / TwoPi * Math.Asin(1 / s);
-                    return (float)(s * Math.Pow(2, -10 * t) * Math.Sin((t - s0) * TwoPi / p) + 1);
-                }
-                case Ease.InOutElastic:
-                {
-                    if (t == 0) return 0;
-                    double u = t * 2.0;
-                    if (u == 2) return 1;
-                    double p = 0.3 * 1.5, s0 = p / TwoPi * Math.Asin(1 / s);
-                    u -= 1;
-                    if (u < 0) return (float)(-0.5 * (s * Math.Pow(2, 10 * u) * Math.Sin((u - s0) * TwoPi / p)));
-                    return (float)(s * Math.Pow(2, -10 * u) * Math.Sin((u - s0) * TwoPi / p) * 0.5 + 1);
-                }
-                case Ease.InBack: return (float)(t * t * ((s + 1) * t - s));
-                case Ease.OutBack: { double u = t - 1; return (float)(u * u * ((s + 1) * u + s) + 1); }
-                case Ease.InOutBack:
-                {
-                    double s2 = s * 1.525, u = t * 2.0;
-                    if (u < 1) return (float)(0.5 * (u * u * ((s2 + 1) * u - s2)));
-                    u -= 2;
-                    return (float)(0.5 * (u * u * ((s2 + 1) * u + s2) + 2));
-                }
-                case Ease.InBounce: return 1 - outBounce(1 - t);
-                case Ease.OutBounce: return outBounce(t);
-                case Ease.InOutBounce: return t < 0.5f ? (1 - outBounce(1 - t * 2)) * 0.5f : outBounce(t * 2 - 1) * 0.5f + 0.5f;
+                case Ease.OutBack: { float u = t - 1; return u * u * (2.70158f * u + 1.70158f) + 1; }
                 default: return -t * (t - 2);
             }
-        }
-
-        static float outBounce(float t)
-        {
-            if (t < 1 / 2.75f) return 7.5625f * t * t;
-            if (t < 2 / 2.75f) { t -= 1.5f / 2.75f; return 7.5625f * t * t + 0.75f; }
-            if (t < 2.5f / 2.75f) { t -= 2.25f / 2.75f; return 7.5625f * t * t + 0.9375f; }
-            t -= 2.625f / 2.75f;
-            return 7.5625f * t * t + 0.984375f;
         }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for Unity's uGUI (UnityEngine.UI: Graphic, Text, Image, Selectable, Button, Toggle,
-// ToggleGroup, Slider, Dropdown, InputField, CanvasScaler) and the bits of UnityEngine.EventSystems
+// Slider, Dropdown, InputField, CanvasScaler) and the bits of UnityEngine.EventSystems
 // the game uses (event data, handler interfaces, EventSystem). Nothing is drawn: the components keep
 // their state and fire their events as uGUI does (setting Toggle.isOn, Slider.value, Dropdown.value
 // or InputField.text to a new value fires onValueChanged). Only the members the game calls, with
@@ -32,17 +32,13 @@ namespace UnityEngine.EventSystems
         public bool used { get; private set; }
         public void Use() { used = true; }
         public void Reset() { used = false; }
-        public GameObject selectedObject { get; set; }
     }
 
     public class PointerEventData : BaseEventData
     {
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
-        public int pointerId { get; set; }
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
-        public Vector2 pressPosition { get; set; }
-        public int clickCount { get; set; }
     }
 
     public class AxisEventData : BaseEventData
@@ -52,14 +48,9 @@ namespace UnityEngine.EventSystems
     }
 
     public interface IEventSystemHandler { }
-    public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
-    public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
     public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
     public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
     public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
-    public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
-    public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
-    public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
     public interface IMoveHandler : IEventSystemHandler { void OnMove(AxisEventData eventData); }
 }
 
@@ -72,16 +63,15 @@ namespace UnityEngine.UI
         public RectTransform rectTransform { get { return transform as RectTransform; } }
     }
 
-    public abstract class MaskableGraphic : Graphic { }
 
-    public class Text : MaskableGraphic
+    public class Text : Graphic
     {
         [SerializeField] string m_Text = "";
         /// <summary>null is kept as "", as uGUI does.</summary>
         public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
     }
 
-    public class Image : MaskableGraphic
+    public class Image : Graphic
     {
         [SerializeField] Sprite m_Sprite;
         [SerializeField] float m_FillAmount = 1f;
@@ -130,40 +120,17 @@ namespace UnityEngine.UI
         [Serializable] public class ToggleEvent : UnityEvent<bool> { }
 
         [SerializeField] bool m_IsOn;
-        [SerializeField] ToggleGroup m_Group;
         public ToggleEvent onValueChanged = new ToggleEvent();
 
-        /// <summary>Setting a new value fires onValueChanged (active or not); a group may keep it on.</summary>
+        /// <summary>Setting a new value fires onValueChanged (active or not).</summary>
         public bool isOn { get { return m_IsOn; } set { set(value, true); } }
-
-        public ToggleGroup group
-        {
-            get { return m_Group; }
-            set
-            {
-                if (m_Group != null) m_Group.UnregisterToggle(this);
-                m_Group = value;
-                if (m_Group != null && IsActive()) m_Group.RegisterToggle(this);
-                if (m_Group != null && m_IsOn && IsActive()) m_Group.NotifyToggleOn(this);
-            }
-        }
 
         void set(bool value, bool sendCallback)
         {
             if (m_IsOn == value) return;
             m_IsOn = value;
-            if (m_Group != null && IsActive())
-            {
-                if (m_IsOn || (!m_Group.AnyTogglesOn() && !m_Group.allowSwitchOff))
-                {
-                    m_IsOn = true;
-                    m_Group.notifyToggleOn(this, sendCallback);
-                }
-            }
             if (sendCallback) onValueChanged.Invoke(m_IsOn);
         }
-
-        internal void setWithoutNotify(bool value) { set(value, false); }
 
         /// <summary>A click flips isOn when the toggle is active and interactable.</summary>
         public virtual void OnPointerClick(PointerEventData eventData)
@@ -171,36 +138,6 @@ namespace UnityEngine.UI
             if (IsActive() && IsInteractable()) isOn = !isOn;
         }
 
-        internal override void onEnableInternal()
-        {
-            if (m_Group == null) return;
-            m_Group.RegisterToggle(this);
-            if (m_IsOn) m_Group.NotifyToggleOn(this);
-        }
-        internal override void onDisableInternal() { m_Group?.UnregisterToggle(this); }
-    }
-
-    /// <summary>At most one of its enabled toggles is on (exactly one unless allowSwitchOff).</summary>
-    public class ToggleGroup : UIBehaviour
-    {
-        [SerializeField] bool m_AllowSwitchOff;
-        [NonSerialized] readonly List<Toggle> m_Toggles = new List<Toggle>();
-        public bool allowSwitchOff { get { return m_AllowSwitchOff; } set { m_AllowSwitchOff = value; } }
-
-        public void RegisterToggle(Toggle toggle) { if (!m_Toggles.Contains(toggle)) m_Toggles.Add(toggle); }
-        public void UnregisterToggle(Toggle toggle) { m_Toggles.Remove(toggle); }
-        public bool AnyTogglesOn() { return m_Toggles.Exists(t => t.isOn); }
-        public void NotifyToggleOn(Toggle toggle) { notifyToggleOn(toggle, true); }
-        public void SetAllTogglesOff() { foreach (Toggle t in m_Toggles.ToArray()) t.isOn = false; }
-
-        internal void notifyToggleOn(Toggle toggle, bool sendCallback)
-        {
-            foreach (Toggle t in m_Toggles.ToArray())
-            {
-                if (t == toggle) continue;
-                if (sendCallback) t.isOn = false; else t.setWithoutNotify(false);
-            }
-        }
     }
 
     public class Slider : Selectable
@@ -209,25 +146,22 @@ namespace UnityEngine.UI
 
         [SerializeField] float m_MinValue;
         [SerializeField] float m_MaxValue = 1f;
-        [SerializeField] bool m_WholeNumbers;
         [SerializeField] float m_Value;
         public SliderEvent onValueChanged = new SliderEvent();
 
         public float minValue { get { return m_MinValue; } set { m_MinValue = value; set(m_Value, true); } }
         public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; set(m_Value, true); } }
-        public bool wholeNumbers { get { return m_WholeNumbers; } set { m_WholeNumbers = value; set(m_Value, true); } }
 
-        /// <summary>Clamped to minValue..maxValue (rounded with wholeNumbers); a change fires onValueChanged.</summary>
+        /// <summary>Clamped to minValue..maxValue; a change fires onValueChanged.</summary>
         public float value
         {
-            get { return m_WholeNumbers ? Mathf.Round(m_Value) : m_Value; }
+            get { return m_Value; }
             set { set(value, true); }
         }
 
         void set(float input, bool sendCallback)
         {
             float v = Mathf.Clamp(input, Mathf.Min(m_MinValue, m_MaxValue), Mathf.Max(m_MinValue, m_MaxValue));
-            if (m_WholeNumbers) v = Mathf.Round(v);
             if (m_Value == v) return;
             m_Value = v;
             if (sendCallback) onValueChanged.Invoke(v);
@@ -245,7 +179,6 @@ namespace UnityEngine.UI
             [SerializeField] Sprite m_Image;
             public OptionData() { }
             public OptionData(string text) { m_Text = text; }
-            public OptionData(string text, Sprite image) { m_Text = text; m_Image = image; }
             public string text { get { return m_Text; } set { m_Text = value; } }
             public Sprite image { get { return m_Image; } set { m_Image = value; } }
         }
@@ -279,7 +212,6 @@ namespace UnityEngine.UI
             foreach (string s in options) m_Options.Add(new OptionData(s));
             RefreshShownValue();
         }
-        public void ClearOptions() { m_Options.Clear(); m_Value = 0; RefreshShownValue(); }
 
         public void RefreshShownValue()
         {
@@ -294,22 +226,19 @@ namespace UnityEngine.UI
         [Serializable] public class OnChangeEvent : UnityEvent<string> { }
 
         [SerializeField] string m_Text = "";
-        [SerializeField] int m_CharacterLimit;
         [SerializeField] SubmitEvent m_OnEndEdit = new SubmitEvent();
         [SerializeField] OnChangeEvent m_OnValueChanged = new OnChangeEvent();
 
         public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
         public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-        public int characterLimit { get { return m_CharacterLimit; } set { m_CharacterLimit = Math.Max(0, value); } }
 
-        /// <summary>A change (null kept as "", cut to characterLimit) fires onValueChanged, not onEndEdit.</summary>
+        /// <summary>A change (null kept as "") fires onValueChanged, not onEndEdit.</summary>
         public string text
         {
             get { return m_Text; }
             set
             {
                 string v = value ?? "";
-                if (m_CharacterLimit > 0 && v.Length > m_CharacterLimit) v = v.Substring(0, m_CharacterLimit);
                 if (v == m_Text) return;
                 m_Text = v;
                 m_OnValueChanged.Invoke(v);
