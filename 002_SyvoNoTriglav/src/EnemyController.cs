@@ -131,25 +131,6 @@ namespace SyvoNo.Triglav
             Destroy(gameObject);
         }
 
-        private void setAnimationState(CharacterAnimationController.State state)
-        {
-            CharacterAnimationController animCtrl = GetComponent<CharacterAnimationController>();
-            if (animCtrl != null)
-            {
-                animCtrl.state = state;
-            }
-        }
-
-        private void setAnimationState(CharacterAnimationController.State state, Vector2 direction)
-        {
-            CharacterAnimationController animCtrl = GetComponent<CharacterAnimationController>();
-            if (animCtrl != null)
-            {
-                animCtrl.state = state;
-                animCtrl.directionState = CharacterAnimationController.VectorToDirectionState(direction, animCtrl.directionState);
-            }
-        }
-
         #endregion
     }
 }

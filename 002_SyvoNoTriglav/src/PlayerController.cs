@@ -455,7 +455,11 @@ namespace SyvoNo.Triglav
                 return;
             }
 
-            setAnimationState(CharacterAnimationController.State.Attack, toTarget);
+            CharacterAnimationController animCtrl = setAnimationState(CharacterAnimationController.State.Attack, toTarget);
+            if (animCtrl != null)
+            {
+                animCtrl.attackTime = stats.attackTime.mathTotal();
+            }
             if (Time.time >= nextAttackTime)
             {
                 doAttack();
@@ -558,29 +562,6 @@ namespace SyvoNo.Triglav
                     nextAutoHealTime = Time.time + autoHealWaitTime;
                     slot.isEquip = true;
                     break;
-                }
-            }
-        }
-
-        private void setAnimationState(CharacterAnimationController.State state)
-        {
-            CharacterAnimationController animCtrl = GetComponent<CharacterAnimationController>();
-            if (animCtrl != null)
-            {
-                animCtrl.state = state;
-            }
-        }
-
-        private void setAnimationState(CharacterAnimationController.State state, Vector2 direction)
-        {
-            CharacterAnimationController animCtrl = GetComponent<CharacterAnimationController>();
-            if (animCtrl != null)
-            {
-                animCtrl.state = state;
-                animCtrl.directionState = CharacterAnimationController.VectorToDirectionState(direction, animCtrl.directionState);
-                if (state == CharacterAnimationController.State.Attack)
-                {
-                    animCtrl.attackTime = stats.attackTime.mathTotal();
                 }
             }
         }

@@ -78,7 +78,7 @@ namespace Triglav.Player
             c.killText = Kit.Label(t, "Kill", "");
             c.startButton = Kit.Button(t, "Start", "Start", c.doPlayStart, "スタート");
             c.resurrectByMoneyButton = Kit.Button(t, "Resurrect", "Resurrect", c.onResurrectByMoneyButton, "復活");
-            c.resurrectPriceText = Kit.Label(t, "ResurrectPrice", "");
+            c.resurrectPriceText = Kit.Label(c.resurrectByMoneyButton.transform, "Price", "");
             c.deleteButton = Kit.Button(t, "Delete", "Delete", c.onDeleteCharacterButton, "削除");
             c.resetBoostButton = Kit.Button(t, "ResetBoost", "Reset boosts", null, "ブーストリセット");
             if (inGame)
