@@ -247,7 +247,7 @@ namespace SyvoNo.Triglav
             byte[] decByteText = new byte[decode.Length];
             MemoryStream ms = new MemoryStream(decode);
             CryptoStream cs = new CryptoStream(ms, decryptor, CryptoStreamMode.Read);
-            cs.ReadAtLeast(decByteText, decByteText.Length, false);
+            cs.Read(decByteText, 0, decByteText.Length);
             return System.Text.Encoding.UTF8.GetString(decByteText).TrimEnd(trimDic);
         }
     }
