@@ -252,7 +252,6 @@ namespace UnityEngine
             }
             return Engine.startCoroutine(this, routine);
         }
-        public void StopAllCoroutines() { Engine.stopCoroutines(this); }
     }
 
     public class Transform : Component, IEnumerable

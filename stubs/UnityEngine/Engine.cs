@@ -247,12 +247,6 @@ namespace UnityEngine
             scene.roots.Add(root);
         }
 
-        internal static bool sceneRegistered(string name, int buildIndex)
-        {
-            foreach (SceneEntry e in s_Scenes.Values) if (e.name == name || (name == null && e.buildIndex == buildIndex)) return true;
-            return false;
-        }
-
         internal static AsyncOperation queueSceneLoad(string name, int buildIndex, LoadSceneMode mode)
         {
             SceneEntry entry = null;
@@ -476,8 +470,6 @@ namespace UnityEngine
             s_Methods[(type, name)] = found;
             return found;
         }
-
-        internal static bool hasMessage(MonoBehaviour b, string name) { return findMessage(b.GetType(), name) != null; }
 
         internal static void invoke(MonoBehaviour b, string name, object arg = null)
         {

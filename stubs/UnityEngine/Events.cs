@@ -17,8 +17,6 @@ namespace UnityEngine.Events
 
         protected void add(Delegate d, bool persistent) { (persistent ? m_PersistentCalls : m_Calls).Add(d); }
         protected void remove(Delegate d) { m_Calls.Remove(d); }
-        public int GetPersistentEventCount() { return m_PersistentCalls.Count; }
-        public void RemoveAllListeners() { m_Calls.Clear(); }
 
         /// <summary>Persistent calls first, then runtime ones; a call on a destroyed object is skipped.</summary>
         protected void invoke(object[] args)

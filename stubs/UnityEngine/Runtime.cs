@@ -125,7 +125,6 @@ namespace UnityEngine
         public static void SetString(string key, string value) { DeleteKey(key); s_Store.strings[key] = value; }
         public static bool HasKey(string key) { return s_Store.ints.ContainsKey(key) || s_Store.floats.ContainsKey(key) || s_Store.strings.ContainsKey(key); }
         public static void DeleteKey(string key) { s_Store.ints.Remove(key); s_Store.floats.Remove(key); s_Store.strings.Remove(key); }
-        public static void DeleteAll() { s_Store = new Store(); }
     }
 
     public sealed class ResourceRequest : AsyncOperation
@@ -177,9 +176,7 @@ namespace UnityEngine
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
-        public int tapCount { get; set; }
     }
 
     public enum KeyCode
@@ -200,7 +197,6 @@ namespace UnityEngine
         static int s_NextFinger;
 
         public static Touch[] touches { get { return s_Touches; } }
-        public static int touchCount { get { return s_Touches.Length; } }
         public static bool GetKeyDown(KeyCode key) { return s_Keys.Contains(key); }
 
         internal static void reset()
@@ -218,7 +214,7 @@ namespace UnityEngine
             s_Ending.Clear();
             foreach (Vector2 p in s_TapsNext)
             {
-                Touch t = new Touch { fingerId = s_NextFinger++ % 10, position = p, phase = TouchPhase.Began, tapCount = 1 };
+                Touch t = new Touch { fingerId = s_NextFinger++ % 10, position = p, phase = TouchPhase.Began };
                 now.Add(t);
                 t.phase = TouchPhase.Ended;
                 s_Ending.Add(t);

@@ -14,7 +14,6 @@ namespace UnityEngine.SceneManagement
         public string name { get { return m_Data?.name; } }
         public int buildIndex { get { return m_Data == null ? -1 : m_Data.buildIndex; } }
         public bool isLoaded { get { return m_Data != null && m_Data.loaded; } }
-        public bool IsValid() { return m_Data != null; }
     }
 
     public static class SceneManager
