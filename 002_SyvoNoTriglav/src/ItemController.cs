@@ -509,6 +509,11 @@ namespace SyvoNo.Triglav
 										setActiveEquipImage(isOn);
 										setToggle(true);
 									}
+									else
+									{
+										setToggle(false);
+										isOn = false;
+									}
 								}
 								else
 								{
@@ -522,7 +527,8 @@ namespace SyvoNo.Triglav
 							else	// 装備数制限NG
 							{
 								// Under the limit, the item is equipped without a
-								// conflict check. The toggle is reset only if equip() fails.
+								// conflict check. If equip() fails, the toggle goes back off and nothing
+								// is marked equipped.
 								if (equip())
 								{
 									UIInventoryController.instance.incEquipCount(itemStats.itemType);
@@ -531,6 +537,7 @@ namespace SyvoNo.Triglav
 								else
 								{
 									setToggle(false);
+									isOn = false;
 								}
 							}
 						}

@@ -181,6 +181,13 @@ namespace SyvoNo.Triglav.Tests
             Assert.Equal(defense, stats.defense.mathTotal());
             Assert.True(PlayerController.instance.GetComponentInChildren<ItemEffectController>() == null);
 
+            // The return scroll is refused on the base floor; it stays, unmarked, and a second
+            // click is refused too.
+            cmd("click " + Slot + "04");
+            cmd("click " + Slot + "04");
+            Assert.False(slot(4).isEquip);
+            Assert.False(slot(4).isUse);
+
             // The elixir's boost lasts: it is there again when the character is played again.
             Assert.True(UIInventoryController.addItem("x01_153"));
             cmd("click " + Slot + "03");
@@ -189,6 +196,7 @@ namespace SyvoNo.Triglav.Tests
             cmd("click CharacterSelect/Slots/Slot1");
             cmd("click CharacterSelect/CharacterPanel/Start");
             cmd("wait 3");
+            Assert.Equal(4, UIInventoryController.getItemByName("ReturnScroll"));
             Assert.Equal(strength + 1, stats.strength.mathTotal());
             Assert.Equal(vitality + 5, stats.vitality.mathTotal());
 
