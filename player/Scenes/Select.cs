@@ -7,7 +7,7 @@ namespace Triglav.Player
     /// <summary>
     /// The character select scene, build index 2 (where BootUp goes and the game's "quit" returns):
     /// six slot buttons and the class dropdown (LoadSceneController), the character panel, the
-    /// purchase panels, the debug code field, the store and the UI sounds.
+    /// purchase panels, the data transfer panel, the debug code field, the store and the UI sounds.
     /// </summary>
     public static class SelectScene
     {
@@ -45,10 +45,31 @@ namespace Triglav.Player
             Kit.Button(t, "AddSlot", "Add a slot", slotAdd.doOpen, "スロット追加");
 
             Dialogs.characterPanel(t, false);
-            Dialogs.storageExpansionPanel(t);
             Dialogs.pendingDialog(t);
+            UIDataTransferPanelController transfer = dataTransferPanel(t);
+            Kit.Button(t, "DataTransfer", "Data transfer", transfer.doOpen, "データ引き継ぎ");
             Dialogs.debugPanel(t, t);
             Dialogs.waitCover(t);
+        }
+
+        /// <summary>The e-mail and password fields, Upload, Download, the four messages and Close.</summary>
+        static UIDataTransferPanelController dataTransferPanel(Transform parent)
+        {
+            CanvasGroup cg = Kit.Panel(parent, "DataTransferPanel", "Data transfer", false, "データ引き継ぎ");
+            Transform t = cg.transform;
+            UIDataTransferPanelController d = cg.gameObject.AddComponent<UIDataTransferPanelController>();
+            d.emailInput = Kit.Input(t, "Email");
+            d.passInput = Kit.Input(t, "Password");
+            Kit.Button(t, "Upload", "Upload", d.onUploadButton, "アップロード");
+            Kit.Button(t, "Download", "Download", d.onDownloadButton, "ダウンロード");
+            d.messageInvalidEmail = Kit.Label(t, "InvalidEmail", "The e-mail address is not valid.", "メールアドレスが正しくありません。").gameObject;
+            d.messageUploadNotYet = Kit.Label(t, "UploadNotYet", "Uploading is not possible yet: seven days must pass after an upload.", "前回のアップロードから7日間はアップロードできません。").gameObject;
+            d.messageComplete = Kit.Label(t, "Complete", "Completed.", "完了しました。").gameObject;
+            d.messageFailed = Kit.Node(t, "Failed");
+            Kit.Label(d.messageFailed.transform, "Message", "The transfer failed, code", "引き継ぎに失敗しました。コード");
+            d.resultCodeText = Kit.Label(d.messageFailed.transform, "Code", "");
+            Kit.Button(t, "Close", "Close", d.doClose, "閉じる");
+            return d;
         }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -374,20 +375,69 @@ namespace SyvoNo.Triglav.Tests
             Assert.Equal(20, Universe.getStorageSlotCount());
         }
 
-        // Job 17 where the program offers it: the code typed into the character select's debug
-        // field lifts the seven-day upload block an upload leaves. (ServerTests plays the upload,
-        // download, restore, black list and clock on Gatekeeper itself.)
+        // Job 17 from the character select's data transfer screen: an invalid e-mail is refused;
+        // an upload takes both characters (the list empties) and blocks the next upload for seven
+        // days, until the debug code lifts the block; a download onto a new device's empty store
+        // brings back both characters with their gold and the bought slot.
         [Fact]
-        public void DebugCodeTypedInTheSceneLiftsTheUploadBlock()
+        public void DataTransferScreenUploadsAndDownloadsAllCharacters()
         {
-            start();
-            Gatekeeper.saveBackupNextEnableUploadDateTime();
-            Assert.False(Gatekeeper.checkEnableBackupNextUpload());
-            cmd("click CharacterSelect/Debug");
-            Assert.Contains("[type \"\"] CharacterSelect/DebugPanel/Code", cmd("show"));
-            cmd("type CharacterSelect/DebugPanel/Code uploadunblock");
-            Assert.True(Gatekeeper.checkEnableBackupNextUpload());
-            Assert.DoesNotContain("DebugPanel", cmd("show"));
+            const string panel = "CharacterSelect/DataTransferPanel/";
+            using (ServerFixture server = new ServerFixture())
+            {
+                Environment.SetEnvironmentVariable("UNITY_WEB_HOSTS", "api.studio.example=127.0.0.1:" + server.server.Port);
+                play();
+                cmd("touch floor00/Merchant");
+                cmd("hold " + Slot + "04");
+                cmd("click " + Info + "TradeButtons/Upload");
+                cmd("click SystemRoot/Canvas/Shop/Close");
+                quitToSelect();
+                UnityPurchasing.SetPaidForTests(true);
+                cmd("click CharacterSelect/AddSlot");
+                cmd("click CharacterSelect/SlotAddPanel/Buy");
+                UnityPurchasing.SetPaidForTests(false);
+                cmd("click CharacterSelect/SlotAddPanel/Response/OK");
+                cmd("click CharacterSelect/Slots/Slot2");
+
+                cmd("click CharacterSelect/DataTransfer");
+                cmd("type " + panel + "Email not-an-address");
+                cmd("type " + panel + "Password secret1");
+                cmd("click " + panel + "Upload");
+                Assert.Contains("InvalidEmail: ", cmd("show"));
+                cmd("type " + panel + "Email me@example.com");
+                cmd("click " + panel + "Upload");
+                cmd("wait 2");
+                string screen = cmd("show");
+                Assert.Contains("Complete: Completed.", screen);
+                Assert.Contains("Slot1  \"NEW\"", screen);
+                Assert.DoesNotContain("Slot2", screen);
+                cmd("click " + panel + "Upload");
+                Assert.Contains("UploadNotYet: ", cmd("show"));
+                cmd("click CharacterSelect/Debug");
+                cmd("type CharacterSelect/DebugPanel/Code uploadunblock");
+                Assert.True(Gatekeeper.checkEnableBackupNextUpload());
+
+                cmd("quit");
+                File.Delete(prefsPath);
+                Engine.Reset();
+                resetGameStatics();
+                Game.register();
+                start();
+                cmd("click CharacterSelect/DataTransfer");
+                cmd("type " + panel + "Email me@example.com");
+                cmd("type " + panel + "Password wrong");
+                cmd("click " + panel + "Download");
+                cmd("wait 2");
+                Assert.Contains("Failed: The transfer failed, code -4", cmd("show"));
+                cmd("type " + panel + "Password secret1");
+                cmd("click " + panel + "Download");
+                cmd("wait 2");
+                screen = cmd("show");
+                Assert.Contains("Slot1  \"Player 1  Sword", screen);
+                Assert.Contains("Slot2  \"Player 2  Sword", screen);
+                Assert.Equal(25L, Gatekeeper.loadCharacterSummary("Player 1").gold);
+                Assert.Equal(2, Universe.getCharacterSlotCount());
+            }
         }
     }
 }

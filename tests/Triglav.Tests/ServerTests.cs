@@ -131,23 +131,6 @@ namespace SyvoNo.Triglav.Tests
             debug.onEndEnterCode(code);
         }
 
-        // Job 17: an upload stores everything and wipes the device; a download brings it back.
-        [Fact]
-        public void BackupUploadsThenDownloadsAllSaveData()
-        {
-            CharacterSaveData data = newCharacter("Net_Anna", 250);
-            Universe.doAddCharacterSlot();
-
-            Assert.Equal(0, upload(email, pass));
-            Assert.Null(Gatekeeper.loadCharacterData(data.id));
-            Assert.Equal(1, Universe.getCharacterSlotCount());
-
-            Assert.Equal(0, download(email, pass));
-            Assert.Equal(250L, Gatekeeper.loadCharacterSummary("Net_Anna").gold);
-            Assert.Equal(250L, Gatekeeper.loadCharacterData(data.id).gold);
-            Assert.Equal(2, Universe.getCharacterSlotCount());
-        }
-
         // The server's refusals reach the caller as its codes, and a refused upload keeps the
         // local save.
         [Fact]
@@ -159,22 +142,7 @@ namespace SyvoNo.Triglav.Tests
 
             Assert.Equal(-4, upload("codes@example.com", "other"));
             Assert.Equal(6L, Gatekeeper.loadCharacterSummary("Net_Bob").gold);
-            Assert.Equal(-4, download("codes@example.com", "other"));
             Assert.Equal(-3, download("nobody@example.com", pass));
-        }
-
-        // Uploads are blocked for seven game days after one; the debug code lifts the block.
-        // (The backup screen, which would record the block after an upload, is not in the source.)
-        [Fact]
-        public void UploadCooldownHoldsUntilTheDebugCodeLiftsIt()
-        {
-            run(Gatekeeper.createTriglavTime());
-            Assert.True(Gatekeeper.checkEnableBackupNextUpload());
-            Gatekeeper.saveBackupNextEnableUploadDateTime();
-            Assert.False(Gatekeeper.checkEnableBackupNextUpload());
-
-            enterDebugCode("uploadunblock");
-            Assert.True(Gatekeeper.checkEnableBackupNextUpload());
         }
 
         // A failed upload (server down) keeps the device's save, and the copy taken just before

@@ -28,7 +28,7 @@ namespace SyvoNo.Triglav.Tests
         static Dictionary<FieldInfo, object> s_Initial;
 
         /// <summary>Every static field of the game back to what it held before the first test (collections copied).</summary>
-        static void resetGameStatics()
+        protected static void resetGameStatics()
         {
             if (s_Initial == null)
             {
