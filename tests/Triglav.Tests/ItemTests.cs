@@ -14,8 +14,6 @@ namespace SyvoNo.Triglav.Tests
     public class ItemTests : TestBase
     {
         PlayerController player;
-        UIShopPanelController shop;
-        UIStoragePanelController storage;
 
         static GameObject child(GameObject parent, string name, params Type[] types)
         {
@@ -52,9 +50,8 @@ namespace SyvoNo.Triglav.Tests
             GameObject ui = new GameObject("UI");
             ui.SetActive(false);
             ui.AddComponent<UIRoot>().emptySprite = new Sprite("empty");
-            shop = panel<UIShopPanelController>(ui);
-            storage = panel<UIStoragePanelController>(ui);
-            storage.slotCountColorEffect = new Gradient();
+            panel<UIShopPanelController>(ui);
+            panel<UIStoragePanelController>(ui).slotCountColorEffect = new Gradient();
             panel<UIItemInfoPanelController>(ui);
             GameObject inventory = child(ui, "Inventory");
             for (int i = 0; i < 12; i++)
@@ -82,32 +79,6 @@ namespace SyvoNo.Triglav.Tests
         static ItemController slot(int i) { return UIInventoryController.getSlot(i); }
         static void click(int i) { Engine.Click(slot(i).gameObject); }
         static void add(params string[] ids) { foreach (string id in ids) Assert.True(UIInventoryController.addItem(id)); }
-
-        [Fact]
-        public void EquipLimitSwapsAnItemOfTheSameTypeAndRefusesTypesTheClassCannotUse()
-        {
-            build(Universe.PlayerClass.Sword);
-            add("sword01", "sword01", "axe01", "ring01", "ring01", "ring01");
-
-            click(0);
-            click(1);
-            Assert.True(slot(1).isEquip);
-            Assert.False(slot(0).isEquip);
-            Assert.False(slot(0).GetComponent<Toggle>().isOn);
-
-            click(2);
-            Assert.False(slot(2).isEquip);
-            Assert.False(slot(2).GetComponent<Toggle>().isOn);
-
-            click(3); click(4); click(5);
-            Assert.Equal(new[] { false, true, true }, new[] { slot(3).isEquip, slot(4).isEquip, slot(5).isEquip });
-
-            // A locked item is never swapped out, so the other sword is refused.
-            slot(1).isLock = true;
-            click(0);
-            Assert.False(slot(0).isEquip);
-            Assert.True(slot(1).isEquip);
-        }
 
         [Fact]
         public void StatsComeBackWhenAnItemIsUnequippedOrRemoved()
@@ -195,57 +166,6 @@ namespace SyvoNo.Triglav.Tests
             Assert.False(slot(0).isEquip);
         }
 
-        [Fact]
-        public void ShopTakesThePriceItShowsWithTheSaleRounded()
-        {
-            build(Universe.PlayerClass.Sword);
-            ShopperController shopper = new GameObject("Shopper").AddComponent<ShopperController>();
-            shop.doOpen(new ShopRequestDataSet { shopName = "Merchant", isSalePrice = true }, shopper);
-            // Rows are filled while still inactive, so their texts are written by this refresh.
-            shop.updateGoldAndPrice();
-
-            List<string> names = new List<string>();
-            int shown = -1;
-            foreach (Transform row in shop.itemTemplate.transform.parent)
-            {
-                if (row == shop.itemTemplate.transform || row.GetComponent<Button>() == null) continue;
-                Text[] texts = row.GetComponentsInChildren<Text>();
-                names.Add(texts[0].text);
-                if (texts[0].text == "Dagger") shown = int.Parse(texts[1].text);
-            }
-            Assert.Equal(new[] { "Potion", "Strength Tonic", "Return Scroll" }, names.GetRange(0, 3));
-            Assert.Equal(68, shown); // 30 x 3 x 0.75 = 67.5
-
-            player.stats.gold.add(shown - 1);
-            Assert.False(shop.checkCanBuy("dagger01"));
-            player.stats.gold.add(1);
-            Assert.True(shop.checkCanBuy("dagger01"));
-            Assert.False(shop.checkCanBuy("gold"));
-            shop.doBuyShopItem("dagger01");
-            Assert.Equal(0L, player.stats.gold.read());
-        }
-
-        [Fact]
-        public void StorageSortsByTypeAndTakesNoMoreThanItsSlotCount()
-        {
-            build(Universe.PlayerClass.Sword);
-            storage.doOpen(new GameObject("Box", typeof(SpriteRenderer)).AddComponent<StorageController>());
-            string[] ids = { "sword01", "ring01", "potion01", "armor01", "dagger01" };
-            for (int i = 0; i < 15; i++) Assert.True(storage.doMoveFromInventoryItem(ids[i % ids.Length]));
-            Assert.True(storage.isFull);
-            Assert.False(storage.doMoveFromInventoryItem("ring01"));
-            Assert.True(Universe.doStorageAddSlot(5));
-            Assert.True(storage.doMoveFromInventoryItem("ring01"));
-            Assert.Equal("16/20", storage.countText.text);
-
-            List<StorageDataSet> saved = new List<StorageDataSet>();
-            Gatekeeper.loadStorageItems(saved);
-            Assert.Equal(16, saved.Count);
-            for (int i = 1; i < saved.Count; i++)
-                Assert.True(ItemLiblary.getItemSortPriority(saved[i - 1].itemType) <= ItemLiblary.getItemSortPriority(saved[i].itemType));
-            Assert.Equal(new[] { ItemType.Potion, ItemType.Ring }, new[] { saved[0].itemType, saved[3].itemType });
-        }
-
         static ItemDropListSet list(string items, int weight, float notEmptyWeight)
         {
             return new ItemDropListSet { listText = new TextAsset(items), weight = weight, notEmptyWeight = notEmptyWeight };
@@ -266,30 +186,6 @@ namespace SyvoNo.Triglav.Tests
             int hits = 0;
             for (int i = 0; i < 4000; i++) if (rare.doItemRoll() == "gold") hits++;
             Assert.InRange(hits, 330, 470);
-        }
-
-        [Fact]
-        public void DroppedBoxStaysOnTheFloorAndGoesAwayOnceEmptied()
-        {
-            Engine.RegisterResource("Prefabs/TreasuryBox", () => Engine.CreateAsset(() =>
-                new GameObject("TreasuryBox", typeof(TreasuryBoxController), typeof(BoxCollider2D), typeof(FloorInteractionReceiver))));
-            GameObject floor = new GameObject("Floor");
-            GameObject enemy = child(floor, "Enemy");
-            enemy.transform.position = new Vector3(30f, 40f, 0f);
-
-            TreasuryBoxController.doInstantiate("gold", enemy.transform);
-            UnityEngine.Object.Destroy(enemy);
-            Engine.Step(0.02f);
-            TreasuryBoxController box = floor.GetComponentInChildren<TreasuryBoxController>();
-            Assert.Equal(new Vector3(30f, 40f, 0f), box.transform.position);
-            box.setItemID(string.Empty);
-            Assert.Equal("gold", box.itemID);
-            for (int i = 0; i < 50; i++) Assert.InRange(box.goldRoll(), 20, 80);
-
-            box.emptyEnd();
-            Assert.False(box.GetComponent<BoxCollider2D>().enabled);
-            Engine.Run(1f);
-            Assert.True(box == null);
         }
     }
 }

@@ -5,6 +5,7 @@ using System.Linq;
 using Triglav.Player;
 using UnityEngine;
 using UnityEngine.Purchasing;
+using UnityEngine.UI;
 using Xunit;
 
 namespace SyvoNo.Triglav.Tests
@@ -172,6 +173,23 @@ namespace SyvoNo.Triglav.Tests
             Assert.True(slot(0).isEquip);
             Assert.Equal(defense, stats.defense.mathTotal());
 
+            // At the class's limit a second sword swaps out the first, unless that one is
+            // locked; an axe is refused to a Sword.
+            Assert.True(UIInventoryController.addItem("sword01"));
+            Assert.True(UIInventoryController.addItem("axe01"));
+            cmd("click " + Slot + "06");
+            Assert.False(slot(6).isEquip);
+            cmd("hold " + Slot + "00");
+            cmd("click " + Info + "Lock");
+            cmd("click " + Info + "Close");
+            cmd("click " + Slot + "06");
+            Assert.True(slot(6).isEquip);
+            Assert.False(slot(0).isEquip);
+            Assert.False(slot(0).GetComponent<Toggle>().isOn);
+            cmd("click " + Slot + "07");
+            Assert.False(slot(7).isEquip);
+            Assert.False(slot(7).GetComponent<Toggle>().isOn);
+
             // The puppet: used at once with its effect on the player, used up after its 60 s.
             cmd("click " + Slot + "03");
             Assert.True(slot(3).isUse);
@@ -230,6 +248,7 @@ namespace SyvoNo.Triglav.Tests
             Assert.Contains("\"Potion 15 50% OFF\"", screen);
             Assert.Contains("\"Leather Armor 150\"", screen);
             Assert.Contains("\"Dagger 68 25% OFF\"", screen);
+            Assert.Matches("Potion 15[^\n]*\n[^\n]*Strength Tonic 60[^\n]*\n[^\n]*Return Scroll 75", screen);
 
             cmd("hold " + Slot + "04");
             Assert.Contains("Price: 25 G", cmd("show"));
@@ -244,12 +263,18 @@ namespace SyvoNo.Triglav.Tests
             cmd("click " + Info + "TakeButtons/Download");
             Assert.Equal(10L, stats.gold.read());
             Assert.Equal("potion01", slot(4).itemID);
-            Assert.DoesNotContain("\"Potion 15", cmd("show"));
+            // Ten gold buys no armour: the panel offers no purchase.
+            screen = cmd("show");
+            Assert.DoesNotContain("\"Potion 15", screen);
+            cmd("click " + control(screen, "\"Leather Armor 150"));
+            Assert.DoesNotContain("TakeButtons/Download", cmd("show"));
+            cmd("click " + Info + "Close");
             cmd("click SystemRoot/Canvas/Shop/Close");
             Assert.Equal(10L, Gatekeeper.loadCharacterData(Universe.currentCharacterSaveData.id).gold);
         }
 
-        // Job 9: a puppet may not be stored; a potion put into the storage is written to the
+        // Job 9: a puppet may not be stored; a potion put into the storage, after fourteen rings,
+        // fills it (no more goes in), is sorted before the rings and is written to the
         // PlayerPrefs file encrypted; the character is deleted, and a new one of another class
         // takes the potion out.
         [Fact]
@@ -257,19 +282,24 @@ namespace SyvoNo.Triglav.Tests
         {
             play();
             cmd("touch floor00/Storage");
+            for (int i = 0; i < 14; i++) Assert.True(UIStoragePanelController.instance.doMoveFromInventoryItem("ring01"));
             cmd("hold " + Slot + "03");
             Assert.DoesNotContain("StorageButtons/Upload", cmd("show"));
             cmd("click " + Info + "Close");
             cmd("hold " + Slot + "02");
             cmd("click " + Info + "StorageButtons/Upload");
-            Assert.Contains("Count: 1/15", cmd("show"));
+            Assert.Contains("Count: 15/15", cmd("show"));
             Assert.Equal(-1, UIInventoryController.getItemByName("Potion"));
+            cmd("hold " + Slot + "04");
+            Assert.DoesNotContain("StorageButtons/Upload", cmd("show"));
+            cmd("click " + Info + "Close");
             cmd("click SystemRoot/Canvas/Storage/Close");
             Assert.DoesNotContain("potion01", File.ReadAllText(prefsPath));
             PlayerPrefs.reload();
             List<StorageDataSet> stored = new List<StorageDataSet>();
             Gatekeeper.loadStorageItems(stored);
-            Assert.Equal("potion01", Assert.Single(stored).itemID);
+            Assert.Equal(15, stored.Count);
+            Assert.Equal("potion01", stored[0].itemID);
 
             quitToSelect();
             cmd("click CharacterSelect/Slots/Slot1");
@@ -284,11 +314,11 @@ namespace SyvoNo.Triglav.Tests
             cmd("click " + control(cmd("show"), "\"Potion\""));
             cmd("click " + Info + "TakeButtons/Download");
             Assert.Equal("potion01", slot(6).itemID);
-            Assert.Contains("Count: 0/15", cmd("show"));
+            Assert.Contains("Count: 14/15", cmd("show"));
         }
 
-        // Job 10: the slime drops a box (the seed makes its roll a potion); with the delete-chest
-        // option on, the box is disposed of with its item. The offering altar takes the potion
+        // Job 10: the slime drops a box where it stood (the seed makes its roll a potion); with
+        // the delete-chest option on, the box is disposed of with its item and goes away. The offering altar takes the potion
         // and drops a box of gold, which opening gives.
         [Fact]
         public void EnemyDropsABoxThatIsDisposedAndAGoldBoxIsTaken()
@@ -301,14 +331,18 @@ namespace SyvoNo.Triglav.Tests
             cmd("click SystemRoot/Canvas/Pause/Resume");
             toFirstFloor();
             UnityEngine.Random.InitState(4);
+            Vector3 slime = Game.find("floor01/Slime").transform.position;
             cmd("touch floor01/Slime");
             cmd("wait 8");
             Assert.Equal(1L, stats.kill.read());
             TreasuryBoxController drop = Assert.Single(boxes());
             Assert.Equal("potion01", drop.itemID);
+            Assert.Equal(slime, drop.transform.position);
             openBox(drop);
             cmd("click " + Info + "TakeButtons/Remove");
             Assert.Empty(boxes());
+            cmd("wait 1");
+            Assert.True(drop == null);
             Assert.Equal(6, UIInventoryController.getEmptySlotIndex());
 
             cmd("touch floor01/OfferingAltar");
@@ -373,6 +407,7 @@ namespace SyvoNo.Triglav.Tests
             unpaid("CharacterSelect/SlotAddPanel/Buy");
             Assert.Equal(1, Universe.getCharacterSlotCount());
             Assert.Equal(20, Universe.getStorageSlotCount());
+            Assert.Single(Gatekeeper.loadPurchaseCompleteList());
         }
 
         // Job 17 from the character select's data transfer screen: an invalid e-mail is refused;

@@ -32,8 +32,8 @@ namespace SyvoNo.Triglav.Tests
     }
 
     /// <summary>
-    /// Jobs 17 (backup), 18 (black list, clock) and 11 (purchases) against the server and store
-    /// stand-ins, and the rules they rest on.
+    /// Jobs 17 (backup), 18 (black list, clock) and 11 (receipt check) against the server and
+    /// store stand-ins, and the rules they rest on.
     /// </summary>
     public class ServerTests : TestBase, IClassFixture<ServerFixture>
     {
@@ -238,47 +238,27 @@ namespace SyvoNo.Triglav.Tests
             Assert.Equal(trusted, Gatekeeper.checkTriglavTime());
         }
 
-        private static UICharacterSlotAddController slotScreen()
-        {
-            GameObject go = new GameObject("CharacterSlotAdd");
-            go.AddComponent<CanvasGroup>();
-            UICharacterSlotAddController screen = go.AddComponent<UICharacterSlotAddController>();
-            screen.responseDialog = new GameObject("Response").AddComponent<CanvasGroup>();
-            screen.responceText_complete = new GameObject("Complete").AddComponent<Text>();
-            screen.responceText_cancel = new GameObject("Cancel").AddComponent<Text>();
-            screen.responceText_failed = new GameObject("Failed").AddComponent<Text>();
-            new GameObject("IAP").AddComponent<IAP_Manager>();
-            return screen;
-        }
-
-        // Job 11: the store answers unpaid; the slot screen shows failure, nothing is granted.
+        // Job 11's receipt check: a receipt the store did not issue for this app (forged,
+        // another app's, empty) is refused: nothing is granted or recorded, and the purchase is
+        // left pending.
         [Fact]
-        public void UnpaidSlotPurchaseShowsFailureAndGrantsNothing()
+        public void ReceiptsNotIssuedForThisAppAreRefusedAndGrantNothing()
         {
-            UICharacterSlotAddController screen = slotScreen();
-            screen.onStartPurchaseButton();
-
-            Assert.True(screen.responceText_failed.gameObject.activeSelf);
-            Assert.False(screen.responceText_complete.gameObject.activeSelf);
+            IAP_Manager iap = new GameObject("IAP").AddComponent<IAP_Manager>();
+            Product product = new Product { definition = new ProductDefinition { id = "com.syvono.triglav.character_slot" } };
+            string[] receipts =
+            {
+                "{\"Store\":\"StandInStore\",\"TransactionID\":\"standin.0\",\"Payload\":\"0\"}",
+                UnityEngine.Purchasing.Security.CrossPlatformValidator.issue(product, "com.other.app"),
+                ""
+            };
+            foreach (string receipt in receipts)
+            {
+                product.receipt = receipt;
+                Assert.Equal(PurchaseProcessingResult.Pending, iap.ProcessPurchase(new PurchaseEventArgs { purchasedProduct = product }));
+            }
             Assert.Equal(1, Universe.getCharacterSlotCount());
             Assert.Empty(Gatekeeper.loadPurchaseCompleteList());
-        }
-
-        // A paid slot purchase (only a test can make the store pay) adds one slot and is recorded.
-        [Fact]
-        public void PaidSlotPurchaseGrantsOneSlotAndIsRecorded()
-        {
-            UICharacterSlotAddController screen = slotScreen();
-            new GameObject("LoadScene").AddComponent<LoadSceneController>();
-            UnityPurchasing.SetPaidForTests(true);
-            screen.onStartPurchaseButton();
-            UnityPurchasing.SetPaidForTests(false);   // Engine.Reset also does, if an assert fails first
-
-            Assert.True(screen.responceText_complete.gameObject.activeSelf);
-            Assert.Equal(2, Universe.getCharacterSlotCount());
-            IAP_Manager.PurchaseCompleteDataSet record = Assert.Single(Gatekeeper.loadPurchaseCompleteList());
-            Assert.Equal("com.syvono.triglav.character_slot", record.productID);
-            Assert.StartsWith("standin.", record.transactionId);
         }
     }
 }
