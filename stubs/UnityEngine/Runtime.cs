@@ -106,7 +106,8 @@ namespace UnityEngine
 
         internal static void reload()
         {
-            s_Store = File.Exists(path) ? JsonSerializer.Deserialize<Store>(File.ReadAllText(path)) ?? new Store() : new Store();
+            string text = File.Exists(path) ? File.ReadAllText(path) : "";
+            s_Store = string.IsNullOrWhiteSpace(text) ? new Store() : JsonSerializer.Deserialize<Store>(text) ?? new Store();
         }
 
         public static void Save()
