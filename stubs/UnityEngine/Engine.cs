@@ -108,9 +108,10 @@ namespace UnityEngine
             runEndOfFrame();
         }
 
-        /// <summary>One frame of dt seconds of real time.</summary>
+        /// <summary>One frame of dt seconds of real time; what the host did since the last (a click) ends its frame first.</summary>
         public static void Step(float dt)
         {
+            runEndOfFrame();
             Time.s_UnscaledDelta = dt;
             float scaled = dt * Time.timeScale;
             runStarts();
