@@ -2,7 +2,8 @@
 // UnityEngine.Audio's AudioMixer and AudioMixerGroup). Nothing is heard: a clip is a silent
 // placeholder with a length, and a source "plays" in game time, so isPlaying is true until the
 // clip's length (divided by the pitch) has passed since Play, or for ever when it loops. A mixer
-// keeps the values set on it. Only the members the game calls, with Unity's names; nothing is logged.
+// keeps the values set on it. Only the members the game calls, with Unity's names; each clip
+// started is printed ("Sound: name") so the game's choice of sound can be seen.
 using System;
 using System.Collections.Generic;
 
@@ -89,6 +90,7 @@ namespace UnityEngine
             m_Playing = true;
             m_StartAt = now + Math.Max(0f, delay);
             m_EndAt = m_Loop ? float.PositiveInfinity : m_StartAt + duration(m_Clip, m_Pitch);
+            Debug.Log("Sound: " + m_Clip.name);
         }
 
         public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }
@@ -96,6 +98,7 @@ namespace UnityEngine
         {
             if (!isActiveAndEnabled || clip == null) return;
             m_OneShotsEndAt = Math.Max(m_OneShotsEndAt, now + duration(clip, m_Pitch));
+            Debug.Log("Sound: " + clip.name);
         }
 
         /// <summary>Stops the clip and any one-shots.</summary>
