@@ -76,7 +76,7 @@ namespace UnityEngine
             return b.distanceTo(a.worldCenter) <= a.reach;
         }
 
-        static long key(Collider2D a, Collider2D b) { return ((long)a.GetInstanceID() << 32) | (uint)b.GetInstanceID(); }
+        static long key(Collider2D a, Collider2D b) { return a.GetInstanceID() > b.GetInstanceID() ? key(b, a) : ((long)a.GetInstanceID() << 32) | (uint)b.GetInstanceID(); }
 
         /// <summary>Sends trigger enter/exit to both objects' behaviours for pairs that started or stopped overlapping.</summary>
         internal static void simulate(HashSet<long> touching)
