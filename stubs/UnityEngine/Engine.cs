@@ -160,25 +160,6 @@ namespace UnityEngine
             return asset != null;
         }
 
-        /// <summary>A loaded object by path ("Root/Child/Leaf"), active or not; null when none.</summary>
-        public static GameObject Find(string path)
-        {
-            string[] parts = path.Split('/');
-            foreach (GameObject root in allRoots())
-            {
-                if (root.name != parts[0]) continue;
-                Transform t = root.transform;
-                for (int i = 1; i < parts.Length && t != null; i++)
-                {
-                    Transform next = null;
-                    foreach (Transform c in t.m_Children) if (c.name == parts[i] && !c.gameObject.m_DestroyPending) { next = c; break; }
-                    t = next;
-                }
-                if (t != null && !t.gameObject.m_DestroyPending) return t.gameObject;
-            }
-            return null;
-        }
-
         public static IEnumerable<GameObject> allRoots()
         {
             foreach (SceneData s in s_Loaded.ToArray()) foreach (GameObject go in s.roots.ToArray()) yield return go;

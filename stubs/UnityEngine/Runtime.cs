@@ -175,7 +175,6 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
         public TouchPhase phase { get; set; }
     }
@@ -195,7 +194,6 @@ namespace UnityEngine
         internal static readonly List<Vector2> s_TapsNext = new List<Vector2>();
         static Touch[] s_Touches = new Touch[0];
         static readonly List<Touch> s_Ending = new List<Touch>();
-        static int s_NextFinger;
 
         public static Touch[] touches { get { return s_Touches; } }
         public static bool GetKeyDown(KeyCode key) { return s_Keys.Contains(key); }
@@ -215,7 +213,7 @@ namespace UnityEngine
             s_Ending.Clear();
             foreach (Vector2 p in s_TapsNext)
             {
-                Touch t = new Touch { fingerId = s_NextFinger++ % 10, position = p, phase = TouchPhase.Began };
+                Touch t = new Touch { position = p, phase = TouchPhase.Began };
                 now.Add(t);
                 t.phase = TouchPhase.Ended;
                 s_Ending.Add(t);

@@ -11,11 +11,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.EventSystems
 {
-    public abstract class UIBehaviour : MonoBehaviour
-    {
-        /// <summary>Active in the hierarchy and enabled.</summary>
-        public virtual bool IsActive() { return isActiveAndEnabled; }
-    }
+    public abstract class UIBehaviour : MonoBehaviour { }
 
     /// <summary>The scene's event system: `current` is the last one enabled.</summary>
     public class EventSystem : UIBehaviour
@@ -111,7 +107,7 @@ namespace UnityEngine.UI
         /// <summary>A click: onClick fires only when the button is active and interactable.</summary>
         public virtual void OnPointerClick(PointerEventData eventData)
         {
-            if (IsActive() && IsInteractable()) m_OnClick.Invoke();
+            if (IsInteractable()) m_OnClick.Invoke();
         }
     }
 
@@ -135,7 +131,7 @@ namespace UnityEngine.UI
         /// <summary>A click flips isOn when the toggle is active and interactable.</summary>
         public virtual void OnPointerClick(PointerEventData eventData)
         {
-            if (IsActive() && IsInteractable()) isOn = !isOn;
+            if (IsInteractable()) isOn = !isOn;
         }
 
     }
