@@ -72,6 +72,7 @@ namespace UnityEngine
             SceneManager.reset();
             DG.Tweening.DOTween.KillAll();
             Purchasing.UnityPurchasing.SetPaidForTests(false);
+            Purchasing.Security.CrossPlatformValidator.reset();
         }
 
         public static void RegisterScene(string name, int buildIndex, Action build)

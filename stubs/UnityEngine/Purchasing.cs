@@ -173,6 +173,8 @@ namespace UnityEngine.Purchasing.Security
         static readonly Dictionary<string, Receipt> s_Issued = new Dictionary<string, Receipt>();
         readonly string m_AppBundleId;
 
+        internal static void reset() { s_Issued.Clear(); }
+
         public CrossPlatformValidator(byte[] googlePublicKey, byte[] appleRootCert, string appBundleId) { m_AppBundleId = appBundleId; }
 
         internal static string issue(Product product, string appId)
