@@ -72,6 +72,7 @@ namespace UnityEngine
             SceneManager.reset();
             DG.Tweening.DOTween.KillAll();
             Purchasing.UnityPurchasing.SetPaidForTests(false);
+            Purchasing.Security.CrossPlatformValidator.reset();
         }
 
         public static void RegisterScene(string name, int buildIndex, Action build)
@@ -108,9 +109,10 @@ namespace UnityEngine
             runEndOfFrame();
         }
 
-        /// <summary>One frame of dt seconds of real time.</summary>
+        /// <summary>One frame of dt seconds of real time; what the host did since the last (a click) ends its frame first.</summary>
         public static void Step(float dt)
         {
+            runEndOfFrame();
             Time.s_UnscaledDelta = dt;
             float scaled = dt * Time.timeScale;
             runStarts();
@@ -157,25 +159,6 @@ namespace UnityEngine
         {
             asset = s_Resources.TryGetValue(path, out Func<Object> make) ? make() : null;
             return asset != null;
-        }
-
-        /// <summary>A loaded object by path ("Root/Child/Leaf"), active or not; null when none.</summary>
-        public static GameObject Find(string path)
-        {
-            string[] parts = path.Split('/');
-            foreach (GameObject root in allRoots())
-            {
-                if (root.name != parts[0]) continue;
-                Transform t = root.transform;
-                for (int i = 1; i < parts.Length && t != null; i++)
-                {
-                    Transform next = null;
-                    foreach (Transform c in t.m_Children) if (c.name == parts[i] && !c.gameObject.m_DestroyPending) { next = c; break; }
-                    t = next;
-                }
-                if (t != null && !t.gameObject.m_DestroyPending) return t.gameObject;
-            }
-            return null;
         }
 
         public static IEnumerable<GameObject> allRoots()

@@ -106,7 +106,8 @@ namespace UnityEngine
 
         internal static void reload()
         {
-            s_Store = File.Exists(path) ? JsonSerializer.Deserialize<Store>(File.ReadAllText(path)) ?? new Store() : new Store();
+            string text = File.Exists(path) ? File.ReadAllText(path) : "";
+            s_Store = string.IsNullOrWhiteSpace(text) ? new Store() : JsonSerializer.Deserialize<Store>(text) ?? new Store();
         }
 
         public static void Save()
@@ -174,7 +175,6 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
         public TouchPhase phase { get; set; }
     }
@@ -194,7 +194,6 @@ namespace UnityEngine
         internal static readonly List<Vector2> s_TapsNext = new List<Vector2>();
         static Touch[] s_Touches = new Touch[0];
         static readonly List<Touch> s_Ending = new List<Touch>();
-        static int s_NextFinger;
 
         public static Touch[] touches { get { return s_Touches; } }
         public static bool GetKeyDown(KeyCode key) { return s_Keys.Contains(key); }
@@ -214,7 +213,7 @@ namespace UnityEngine
             s_Ending.Clear();
             foreach (Vector2 p in s_TapsNext)
             {
-                Touch t = new Touch { fingerId = s_NextFinger++ % 10, position = p, phase = TouchPhase.Began };
+                Touch t = new Touch { position = p, phase = TouchPhase.Began };
                 now.Add(t);
                 t.phase = TouchPhase.Ended;
                 s_Ending.Add(t);
