@@ -37,10 +37,20 @@ namespace Triglav.Player
             s_ErrorsShown = 0;
         }
 
-        /// <summary>Loads the first scene (Boot when none is named), runs half a second, and shows the screen.</summary>
+        /// <summary>
+        /// Loads the Boot scene (the licence error scene when named), runs half a second, and shows
+        /// the screen. Another named scene follows Boot's install check, only when it passed (else
+        /// Boot goes on to the licence error scene).
+        /// </summary>
         public static string start(string scene)
         {
-            Engine.LoadFirstScene(string.IsNullOrEmpty(scene) ? BootScenes.Boot : scene);
+            Engine.LoadFirstScene(scene == BootScenes.LVLError ? scene : BootScenes.Boot);
+            if (!string.IsNullOrEmpty(scene) && scene != BootScenes.LVLError && scene != BootScenes.Boot
+                && Engine.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != BootScenes.Boot, 5f)
+                && GooglePlayInstallCheck.isCheckPassed)
+            {
+                Engine.LoadFirstScene(scene);
+            }
             StringBuilder sb = new StringBuilder();
             sb.Append(step(30));
             sb.Append(show());

@@ -7,8 +7,9 @@ using UnityEngine;
 namespace Triglav.Player
 {
     /// <summary>
-    /// The start: registers the game's scenes and prefabs (Game), loads the Boot scene (or the one
-    /// --scene names) and runs the frame loop on the commands typed on stdin, one a line (`help`).
+    /// The start: registers the game's scenes and prefabs (Game), loads the Boot scene (and, once its
+    /// install check passed, the one --scene names) and runs the frame loop on the commands typed on
+    /// stdin, one a line (`help`).
     /// Typed at a terminal, the game runs in real time between commands; with input from a pipe or
     /// a file the commands run one after another. Application.Quit, `quit` or the end of input ends it.
     /// </summary>
