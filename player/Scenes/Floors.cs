@@ -126,6 +126,7 @@ namespace Triglav.Player
         {
             AudioSource src = go.AddComponent<AudioSource>();
             src.playOnAwake = false;
+            src.outputAudioMixerGroup = Prefabs.seGroup;
             src.clip = new AudioClip(clip, 0.4f);
             FlagAction_PlayAudioSource play = go.AddComponent<FlagAction_PlayAudioSource>();
             FlagAction_PlayAudioSource.DataSet d = new FlagAction_PlayAudioSource.DataSet();

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using SyvoNo.Triglav;
 using UnityEngine;
+using UnityEngine.Audio;
 using UnityEngine.UI;
 
 namespace Triglav.Player
@@ -36,6 +37,13 @@ namespace Triglav.Player
     {
         static readonly Dictionary<string, GameObject> s_Assets = new Dictionary<string, GameObject>();
 
+        /// <summary>
+        /// The one audio mixer asset, whose MasterVolume, BGMVolume and SEVolume the options set,
+        /// and its groups that the BGM and the sounds play through.
+        /// </summary>
+        public static AudioMixer mixer;
+        public static AudioMixerGroup bgmGroup, seGroup;
+
         /// <summary>The asset of that name, built on first use.</summary>
         public static GameObject get(string name, System.Func<GameObject> build)
         {
@@ -52,6 +60,9 @@ namespace Triglav.Player
         public static void register()
         {
             s_Assets.Clear();
+            mixer = new AudioMixer("Mixer");
+            bgmGroup = new AudioMixerGroup(mixer, "BGM");
+            seGroup = new AudioMixerGroup(mixer, "SE");
             foreach (Universe.PlayerClass cls in new[] { Universe.PlayerClass.Sword, Universe.PlayerClass.Axe, Universe.PlayerClass.Dagger })
             {
                 Universe.PlayerClass c = cls;
@@ -154,7 +165,9 @@ namespace Triglav.Player
         static GameObject audioOneShot(string name)
         {
             GameObject go = new GameObject(name);
-            go.AddComponent<AudioSource>().playOnAwake = false;
+            AudioSource source = go.AddComponent<AudioSource>();
+            source.playOnAwake = false;
+            source.outputAudioMixerGroup = seGroup;
             go.AddComponent<AutoDestroyByNotPlayingAudio>();
             return go;
         }

@@ -1,7 +1,6 @@
 using System;
 using SyvoNo.Triglav;
 using UnityEngine;
-using UnityEngine.Audio;
 using UnityEngine.UI;
 
 namespace Triglav.Player
@@ -451,7 +450,7 @@ namespace Triglav.Player
             CanvasGroup cg = Kit.Panel(parent, "Options", "Options", false, "オプション");
             Transform t = cg.transform;
             UIOptionPanelController o = cg.gameObject.AddComponent<UIOptionPanelController>();
-            o.audioMixer = new AudioMixer("Master");
+            o.audioMixer = Prefabs.mixer;
             Dropdown language = Kit.Dropdown(t, "Language", languages);
             language.onValueChanged.AddPersistentListener(() => o.onChangeLanguageSelect(language));
             o.languageDropDown = language;

@@ -1,6 +1,5 @@
 using SyvoNo.Triglav;
 using UnityEngine;
-using UnityEngine.Audio;
 using UnityEngine.UI;
 
 namespace Triglav.Player
@@ -53,8 +52,7 @@ namespace Triglav.Player
         {
             GameObject go = Kit.Obj(parent, "BGM");
             BGMController bgm = go.AddComponent<BGMController>();
-            AudioMixer mixer = new AudioMixer("BGMMixer");
-            bgm.BGMAudioMixerGroup = new AudioMixerGroup(mixer, "BGM");
+            bgm.BGMAudioMixerGroup = Prefabs.bgmGroup;
             bgm.BGMRoot = Kit.Obj(go.transform, "Tracks").transform;
         }
 

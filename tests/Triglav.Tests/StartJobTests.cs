@@ -319,6 +319,8 @@ namespace SyvoNo.Triglav.Tests
         {
             playNewCharacter();
             ui("QuickGuide/Close");
+            cmd("touch floor00/ShopCorner");
+            cmd("wait 2");
             ui("HUD/Pause");
             ui("Pause/Options");
             cmd("select SystemRoot/Canvas/Options/Language 1");
@@ -333,6 +335,7 @@ namespace SyvoNo.Triglav.Tests
             float bgm;
             Assert.True(UIOptionPanelController.instance.audioMixer.GetFloat("BGMVolume", out bgm));
             Assert.Equal(-30f, bgm);
+            Assert.Same(UIOptionPanelController.instance.audioMixer, Universe.currentBGM.source.outputAudioMixerGroup.audioMixer);
 
             cmd("quit");
             Engine.Reset();
