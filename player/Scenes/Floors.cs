@@ -344,7 +344,8 @@ namespace Triglav.Player
             comp<FlagWorkMonitor>(t, "WorkMonitor").floorNo = 1;
 
             // The slime drops from its list (or the floor's common list); the mimic (a boss strong
-            // enough to kill a new character) drops the ring while the door is still locked, then rolls.
+            // enough to kill a new character without the shrine's armour) drops the ring while the
+            // door is still locked, then rolls.
             EnemyController slime = enemy(t, "Slime", -110f, 80f, 30, 1, 3, 10);
             CustomItemDropperForMob mob = slime.gameObject.AddComponent<CustomItemDropperForMob>();
             mob.isUseCommonDrop = true;
@@ -549,7 +550,7 @@ namespace Triglav.Player
             enter.targetTags = new[] { "Player" };
             FlagAction_SwitchActionByPlayerClass byClass = go.AddComponent<FlagAction_SwitchActionByPlayerClass>();
             Transform gift = Kit.Obj(t, "ShrineGift", 0f, 140f).transform;
-            FlagAction_InstantiateTreasuryBox sword = boxSpawner(Kit.Obj(go.transform, "SwordGift"), box("shield01", gift));
+            FlagAction_InstantiateTreasuryBox sword = boxSpawner(Kit.Obj(go.transform, "SwordGift"), box("armor01", gift));
             FlagAction_InstantiateTreasuryBox axe = boxSpawner(Kit.Obj(go.transform, "AxeGift"), box("armor01", gift));
             FlagAction_InstantiateTreasuryBox dagger = boxSpawner(Kit.Obj(go.transform, "DaggerGift"), box("ring01", gift));
             Kit.On(byClass, "m_SwordActions", sword.doInstantiateAction);
