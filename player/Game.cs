@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Text;
 using SyvoNo.Triglav;
 using UnityEngine;
+using UnityEngine.Audio;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
@@ -345,7 +346,12 @@ namespace Triglav.Player
                 s.vitality.getCharged(), s.vitality.mathTotal(), s.gold.read(), s.experience.read(), s.kill.read(),
                 s.isDead ? "  DEAD" : "");
             BGMController.BGMController_DataSet bgm = Universe.currentBGM;
-            if (bgm != null && bgm.source) sb.AppendFormat(CultureInfo.InvariantCulture, "bgm: {0}  volume {1:0.00}\n", bgm.audioClip.name, bgm.source.volume);
+            if (bgm == null || !bgm.source) return;
+            // The group's volume is the mixer's exposed parameter of its name (BGMVolume) that the options set.
+            AudioMixerGroup group = bgm.source.outputAudioMixerGroup;
+            float db = 0f;
+            if (group != null) group.audioMixer.GetFloat(group.name + "Volume", out db);
+            sb.AppendFormat(CultureInfo.InvariantCulture, "bgm: {0}  volume {1:0.00}  mixer {2} {3:0.#} dB\n", bgm.audioClip.name, bgm.source.volume, group != null ? group.name : "none", db);
         }
 
         /// <summary>Active, every CanvasGroup on the way up visible, and isOpen true where the controller has one.</summary>
