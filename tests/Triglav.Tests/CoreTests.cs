@@ -5,7 +5,7 @@ using Xunit;
 namespace SyvoNo.Triglav.Tests
 {
     /// <summary>
-    /// Save data, options and licence storage through Gatekeeper, and the rules they rest on:
+    /// Save data and licence storage through Gatekeeper, and the rules they rest on:
     /// the encrypted store, summaries by name, stat handles, exp/kill bonuses, slot limits and
     /// the game-wide Universe object.
     /// </summary>
@@ -78,34 +78,6 @@ namespace SyvoNo.Triglav.Tests
 
             Assert.True(Gatekeeper.removeCharacter("Core_Bob"));
             Assert.Null(Gatekeeper.loadCharacterSummary("Core_Bob"));
-        }
-
-        // Jobs 14 and 19: options and one-time flags live over a restart, and Universe starts
-        // with the saved language.
-        [Fact]
-        public void OptionsAndOnetimeFlagsAreKeptOverRestart()
-        {
-            Gatekeeper.saveLanguage(SystemLanguage.Japanese);
-            Gatekeeper.saveNotification(false);
-            Gatekeeper.savePlayerAutoHeal(false);
-            Gatekeeper.saveDeleteChest(true);
-            Gatekeeper.saveBGMVolume(-20f);
-            Gatekeeper.saveCommonOnetime("quickGuide", true);
-            restart();
-
-            Assert.False(Gatekeeper.loadNotification());
-            Assert.False(Gatekeeper.loadPlayerAutoHeal());
-            Assert.True(Gatekeeper.loadPlayerAutoTarget());
-            Assert.True(Gatekeeper.loadDeleteChest());
-            Assert.Equal(-20f, Gatekeeper.loadBGMVolume());
-            Assert.True(Gatekeeper.loadCommonOnetime("quickGuide"));
-            Assert.False(Gatekeeper.loadCommonOnetime("other"));
-
-            Universe.Language = SystemLanguage.English;
-            new GameObject("Universe").AddComponent<Universe>();
-            Assert.True(Universe.initialized);
-            Assert.Equal(SystemLanguage.Japanese, Universe.Language);
-            Assert.Equal(SystemLanguage.Japanese, Universe.instance.language);
         }
 
         // Job 19: the licence check result is stored encrypted; one dated in the future is

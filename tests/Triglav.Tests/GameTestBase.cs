@@ -20,6 +20,15 @@ namespace SyvoNo.Triglav.Tests
             return Game.start(scene);
         }
 
+        /// <summary>A new run of the program on the same PlayerPrefs file, from Boot.</summary>
+        protected string restart()
+        {
+            Engine.Reset();
+            resetGameStatics();
+            Game.register();
+            return start();
+        }
+
         /// <summary>One typed command; the game must log no error meanwhile.</summary>
         protected string cmd(string line)
         {

@@ -454,10 +454,7 @@ namespace SyvoNo.Triglav.Tests
 
                 cmd("quit");
                 File.Delete(prefsPath);
-                Engine.Reset();
-                resetGameStatics();
-                Game.register();
-                start();
+                restart();
                 cmd("click CharacterSelect/DataTransfer");
                 cmd("type " + panel + "Email me@example.com");
                 cmd("type " + panel + "Password wrong");

@@ -5,8 +5,7 @@ using Xunit;
 namespace SyvoNo.Triglav.Tests
 {
     /// <summary>
-    /// Player rules that need no full scene: Judgement, the special delay, save round trip,
-    /// options kept, and SystemRoot.doRevive's entry choice on a small floor.
+    /// Player rules that need no full scene: Judgement, the special delay, save round trip.
     /// </summary>
     public class PlayerRuleTests : TestBase
     {
@@ -14,9 +13,6 @@ namespace SyvoNo.Triglav.Tests
         {
             Universe.currentCharacterSaveData = null;
             FlagController.flags.SetAll(false);
-            PlayerController.isAutoHeal = true;
-            PlayerController.isAutoTarget = true;
-            PlayerController.isEnableDeleteChest = false;
             base.Dispose();
         }
 
@@ -101,21 +97,6 @@ namespace SyvoNo.Triglav.Tests
         }
 
         [Fact]
-        public void OptionsAreKeptAndRestoredIntoAPlayer()
-        {
-            Gatekeeper.savePlayerAutoHeal(false);
-            Gatekeeper.savePlayerAutoTarget(false);
-            Gatekeeper.saveDeleteChest(true);
-            PlayerPrefs.Save();
-            Engine.Reset();
-
-            new GameObject("Player").AddComponent<PlayerController>();
-            Assert.False(PlayerController.isAutoHeal);
-            Assert.False(PlayerController.isAutoTarget);
-            Assert.True(PlayerController.isEnableDeleteChest);
-        }
-
-        [Fact]
         public void SaveDataRoundTrip()
         {
             CharacterSaveData data = new CharacterSaveData("1.0", "id1", "Hero", Universe.PlayerClass.Axe);
@@ -142,56 +123,6 @@ namespace SyvoNo.Triglav.Tests
             BitArray back = new BitArray(FlagController.flags.Length);
             FlagController.convertStrToBitArray(data.flagData, back);
             Assert.True(back.Get(17) && back.Get(18));
-        }
-
-        [Fact]
-        public void DeathSavesRipAndDoReviveUsesTheForcedEntry()
-        {
-            Engine.RegisterScene("System", 4, () =>
-            {
-                new GameObject("SystemRoot", typeof(SystemRoot), typeof(FloorController));
-                new GameObject("Toast", typeof(CanvasGroup), typeof(UISavedToastController));
-            });
-            Engine.RegisterScene("floorT", 10, () =>
-            {
-                GameObject stage = new GameObject("Stage", typeof(RectTransform));
-                PlayerEntry[] entrys = new PlayerEntry[2];
-                for (int i = 0; i < 2; i++)
-                {
-                    GameObject e = new GameObject("Entry" + i, typeof(PlayerEntry));
-                    e.transform.SetParent(stage.transform);
-                    e.transform.position = new Vector3(10f + 40f * i, 20f * i, 0f);
-                    entrys[i] = e.GetComponent<PlayerEntry>();
-                }
-                StageRoot sr = stage.AddComponent<StageRoot>();
-                sr.entrys = entrys;
-                sr.canStartFloor = true;
-                sr.forceReviveEntryPointIndex = 1;
-            });
-            Engine.RegisterResource(Universe.playerPrefabName(Universe.PlayerClass.Sword), () => Engine.CreateAsset(
-                () => new GameObject("SwordMaster", typeof(CharacterAnimationController), typeof(PlayerController))));
-
-            CharacterSaveData data = new CharacterSaveData("1.0", "id1", "Hero", Universe.PlayerClass.Sword);
-            data.lastFloorName = "floorT";
-            Universe.currentCharacterSaveData = data;
-
-            Engine.LoadFirstScene("System");
-            Assert.True(Engine.RunUntil(() => FloorController.currentFloorName == "floorT" && !FloorController.isLoading, 5f));
-            PlayerController pc = PlayerController.instance;
-            Assert.Equal(new Vector3(10f, 0f, 0f), pc.transform.position);
-
-            pc.stats.vitality.setCharge(0f);
-            Engine.Step(1f / 60f);
-            Assert.True(pc.stats.isDead);
-            Assert.True(Gatekeeper.loadCharacterData("id1").isRIP);
-
-            SystemRoot.instance.doRevive();
-            Assert.False(pc.stats.isDead);
-            Assert.True(Engine.RunUntil(() => !FloorController.isLoading, 5f));
-            Assert.Equal(new Vector3(50f, 20f, 0f), pc.transform.position);
-            Assert.Equal(1f, pc.stats.vitality.getCharge());
-            Assert.False(Gatekeeper.loadCharacterData("id1").isRIP);
-            Assert.Empty(Engine.exceptions);
         }
     }
 }

@@ -236,6 +236,8 @@ namespace SyvoNo.Triglav.Tests
             playNewCharacter();
             string id = PlayerController.instance.getSaveData().id;
             upToFloor1();
+            // The seed makes the fight one the mimic wins (a new character wins it now and then).
+            UnityEngine.Random.InitState(1);
             cmd("touch floor01/Mimic");
             Assert.True(Engine.RunUntil(() => PlayerController.instance.stats.isDead, 60f));
             Assert.True(Gatekeeper.loadCharacterData(id).isRIP);
@@ -332,16 +334,18 @@ namespace SyvoNo.Triglav.Tests
             Assert.Contains("HUD/Stats  \"ステータス\"", ui("Pause/Resume"));
             Assert.False(PlayerController.isAutoHeal);
             Assert.True(PlayerController.isEnableDeleteChest);
-            float bgm;
-            Assert.True(UIOptionPanelController.instance.audioMixer.GetFloat("BGMVolume", out bgm));
-            Assert.Equal(-30f, bgm);
-            Assert.Same(UIOptionPanelController.instance.audioMixer, Universe.currentBGM.source.outputAudioMixerGroup.audioMixer);
+            Assert.Contains("mixer BGM -30 dB", cmd("show"));
 
+            // A new run starts in Japanese and gives the options to the player again; the quick
+            // guide's one-time flag keeps it closed.
             cmd("quit");
-            Engine.Reset();
-            Assert.Equal(SystemLanguage.Japanese, Gatekeeper.loadLanguage());
-            Assert.False(Gatekeeper.loadPlayerAutoHeal());
-            Assert.True(Gatekeeper.loadDeleteChest());
+            Assert.Contains("キャラクターを選んでください", restart());
+            sel("Slots/Slot1");
+            string screen = sel("CharacterPanel/Start") + cmd("wait 3") + Game.show();
+            Assert.Contains("player: Sword 'Player 1'", screen);
+            Assert.DoesNotContain("panel Quick guide", screen);
+            Assert.False(PlayerController.isAutoHeal);
+            Assert.True(PlayerController.isEnableDeleteChest);
             Assert.False(Gatekeeper.loadNotification());
             Assert.Equal(-30f, Gatekeeper.loadBGMVolume());
         }
