@@ -105,7 +105,7 @@ namespace SyvoNo.Triglav
 
 		private IEnumerator doTransfer(bool isUpload)
 		{
-			setUIWaitCover(true);
+			UIWaitCoverController.instance.isOpen = true;
 			BackupResultData result = new BackupResultData();
 			if (isUpload)
 			{
@@ -119,7 +119,7 @@ namespace SyvoNo.Triglav
 			{
 				yield return Gatekeeper.downloadSavedDatas(emailInput.text, passInput.text, result);
 			}
-			setUIWaitCover(false);
+			UIWaitCoverController.instance.isOpen = false;
 
 			resultCodeText.text = result.resultCode.ToString();
 			showMessage((result.resultCode == 0) ? messageComplete : messageFailed);
@@ -135,16 +135,6 @@ namespace SyvoNo.Triglav
 			messageUploadNotYet.SetActive(message == messageUploadNotYet);
 			messageComplete.SetActive(message == messageComplete);
 			messageFailed.SetActive(message == messageFailed);
-		}
-
-		static private bool setUIWaitCover(bool isEnable)
-		{
-			if (UIWaitCoverController.instance != null)
-			{
-				UIWaitCoverController.instance.isOpen = isEnable;
-				return true;
-			}
-			return false;
 		}
 
 		#endregion
