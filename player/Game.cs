@@ -349,9 +349,9 @@ namespace Triglav.Player
             if (bgm == null || !bgm.source) return;
             // The group's volume is the mixer's exposed parameter of its name (BGMVolume) that the options set.
             AudioMixerGroup group = bgm.source.outputAudioMixerGroup;
-            float db = 0f;
-            if (group != null) group.audioMixer.GetFloat(group.name + "Volume", out db);
-            sb.AppendFormat(CultureInfo.InvariantCulture, "bgm: {0}  volume {1:0.00}  mixer {2} {3:0.#} dB\n", bgm.audioClip.name, bgm.source.volume, group != null ? group.name : "none", db);
+            float db;
+            group.audioMixer.GetFloat(group.name + "Volume", out db);
+            sb.AppendFormat(CultureInfo.InvariantCulture, "bgm: {0}  volume {1:0.00}  mixer {2} {3:0.#} dB\n", bgm.audioClip.name, bgm.source.volume, group.name, db);
         }
 
         /// <summary>Active, every CanvasGroup on the way up visible, and isOpen true where the controller has one.</summary>

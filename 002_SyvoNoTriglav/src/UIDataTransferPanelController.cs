@@ -22,25 +22,6 @@ namespace SyvoNo.Triglav
 		public GameObject messageFailed = null;			//転送失敗
 		public Text resultCodeText = null;					//失敗コード
 
-		private static UIDataTransferPanelController _instance = null;
-
-		#endregion
-
-		#region unity method
-
-		public static UIDataTransferPanelController instance
-		{
-			get
-			{
-				return _instance;
-			}
-		}
-
-		void Awake()
-		{
-			_instance = this;
-		}
-
 		#endregion
 
 		#region public method

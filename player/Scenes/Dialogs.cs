@@ -89,11 +89,7 @@ namespace Triglav.Player
             {
                 Kit.Button(t, "Close", "Close", c.doClose, "閉じる");
             }
-            Text complete, cancel, failed;
-            c.responseDialog = Kit.ResponseDialog(t, null, out complete, out cancel, out failed);
-            c.responceText_complete = complete;
-            c.responceText_cancel = cancel;
-            c.responceText_failed = failed;
+            Kit.ResponseDialog(c, null);
 
             UIResetBoostController reset = resetBoostPanel(parent);
             c.resetBoostButton.onClick.AddPersistentListener(reset.doOpen);
@@ -113,11 +109,7 @@ namespace Triglav.Player
             r.exceptLastingBuffItemIDs = new string[0];
             r.checkFlags = Kit.Flags(Kit.Flag(8000), Kit.Flag(8001), Kit.Flag(8002));
             r.patchFlags = Kit.None();
-            Text complete, cancel, failed;
-            r.responseDialog = Kit.ResponseDialog(t, null, out complete, out cancel, out failed);
-            r.responceText_complete = complete;
-            r.responceText_cancel = cancel;
-            r.responceText_failed = failed;
+            Kit.ResponseDialog(r, null);
             return r;
         }
 
@@ -129,11 +121,7 @@ namespace Triglav.Player
             s.okButton = Kit.Button(t, "Buy", "Buy", s.onStartPurchaseButton, "購入");
             s.priceText = Kit.Label(t, "Price", "");
             Kit.Button(t, "Cancel", "Cancel", s.doClose, "キャンセル");
-            Text complete, cancel, failed;
-            s.responseDialog = Kit.ResponseDialog(t, s.doClose, out complete, out cancel, out failed);
-            s.responceText_complete = complete;
-            s.responceText_cancel = cancel;
-            s.responceText_failed = failed;
+            Kit.ResponseDialog(s, s.doClose);
             return s;
         }
 
@@ -157,11 +145,7 @@ namespace Triglav.Player
             Kit.Button(t, "Close", "Close", s.doClose, "閉じる");
             s.offlineCover = Kit.Group(t, "OfflineCover", false);
             Kit.Label(s.offlineCover.transform, "Message", "Offline", "オフライン");
-            Text complete, cancel, failed;
-            s.responseDialog = Kit.ResponseDialog(t, null, out complete, out cancel, out failed);
-            s.responceText_complete = complete;
-            s.responceText_cancel = cancel;
-            s.responceText_failed = failed;
+            Kit.ResponseDialog(s, null);
             return s;
         }
 
