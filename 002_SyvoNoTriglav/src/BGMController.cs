@@ -89,8 +89,6 @@ namespace SyvoNo.Triglav {
                 }
 
                 bgmSet.source = source;
-                // The fade-in reuses fadeoutTime as its duration, since Fade always passes that
-                // value.
                 if( bgmSet.fadeinTime > 0f ) {
                     Fade(bgmSet, false, false);
                 }
@@ -121,11 +119,12 @@ namespace SyvoNo.Triglav {
         }
 
         /// <summary>
-        /// Does nothing when the set has no live source.
+        /// Does nothing when the set has no live source. A fade-in takes fadeinTime, a fade-out
+        /// fadeoutTime.
         /// </summary>
         protected static void Fade(BGMController_DataSet bgmSet, bool isFadeout, bool isAutoDestroy) {
             if (bgmSet.source) {
-                AudioFader.create(bgmSet.source, true, bgmSet.fadeoutTime, isFadeout, isAutoDestroy, isAutoDestroy);
+                AudioFader.create(bgmSet.source, true, isFadeout ? bgmSet.fadeoutTime : bgmSet.fadeinTime, isFadeout, isAutoDestroy, isAutoDestroy);
             }
         }
 
@@ -165,11 +164,10 @@ namespace SyvoNo.Triglav {
                     }
                 }
             }
-            // The list is static and never cleared here, so objects from earlier calls are passed
-            // to Destroy again.
             foreach( GameObject target in allFaderDestroyList ) {
                 Destroy(target);
             }
+            allFaderDestroyList.Clear();
         }
 
         protected static void addBGM(int id, BGMController_DataSet bgmSet) {

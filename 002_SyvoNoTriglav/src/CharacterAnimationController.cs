@@ -145,7 +145,7 @@ namespace SyvoNo.Triglav
 
             // An instance is created here so that currentInstance exists before the first
             // FixedUpdate. updateSpriteOffset relies on it.
-            doInstantiateSelected(idleNotNullSelect());
+            doInstantiateSelected(selectNotNull(idleDown, idleUp, idleLeft, idleRight));
         }
 
         // Use this for initialization
@@ -233,14 +233,17 @@ namespace SyvoNo.Triglav
                     if (this.state == this.currentState)
                     {
                         SpriteAnimation oldSA = currentInstance.GetComponent<SpriteAnimation>();
-                        currentSA.copyCtrlParamFromSpriteAnimation(oldSA);
+                        if (currentSA != null)
+                        {
+                            currentSA.copyCtrlParamFromSpriteAnimation(oldSA);
+                        }
                     }
                     else if (pc != null)
                     {
                         // For a player leaving an attack, remember where it stopped and how long
                         // it had left, so an attack resumed before that time continues from the
                         // next key frame instead of restarting.
-                        if (currentState == State.Attack)
+                        if (currentState == State.Attack && currentInstance.GetComponent<SpriteAnimation>() != null)
                         {
                             SpriteAnimation oldSA = currentInstance.GetComponent<SpriteAnimation>();
                             int frameCount;
@@ -263,7 +266,8 @@ namespace SyvoNo.Triglav
                         else if (
                             state == State.Attack
                              && Time.time < pcNextAttackStartMinTime
-                               && attackForceNextFrameIndex > 0)
+                               && attackForceNextFrameIndex > 0
+                                 && currentSA != null)
                         {
                             currentSA.setForceFrameIndex(attackForceNextFrameIndex);
                             attackForceNextFrameIndex = 0;
@@ -559,29 +563,31 @@ namespace SyvoNo.Triglav
             DirectionState result = zeroDirResult;
             if (dirV.sqrMagnitude > 0)
             {
-                // The angle is measured from Vector2.left and turned into a full 0–360 range by
-                // the sign of the cross product. Each 90-degree sector then maps to one direction.
+                // The angle is measured clockwise from Vector2.left and turned into a full 0–360
+                // range by the sign of the cross product. Shifted by 45 degrees, each 90-degree
+                // sector is centred on one axis and maps to its direction.
                 float angle = Vector2.Angle(Vector2.left, dirV);
                 if (Vector3.Cross(Vector2.left, dirV).z > 0)
                 {
                     angle = 360 - angle;
                 }
+                angle = (angle + 45) % 360;
 
                 if (angle >= 0 && angle < 90)
                 {
-                    result = DirectionState.Up;
+                    result = DirectionState.Left;
                 }
                 else if (angle >= 90 && angle < 180)
                 {
-                    result = DirectionState.Right;
+                    result = DirectionState.Up;
                 }
                 else if (angle >= 180 && angle < 270)
                 {
-                    result = DirectionState.Down;
+                    result = DirectionState.Right;
                 }
                 else if (angle >= 270 && angle < 360)
                 {
-                    result = DirectionState.Left;
+                    result = DirectionState.Down;
                 }
             }
             return result;

@@ -237,7 +237,7 @@ namespace SyvoNo.Triglav
         {
             if (stringStartsWith(s, "\"") && stringEndsWith(s, "\""))
             {
-                s = s.Substring(1, s.Length - 2);
+                s = s.Substring(1, Math.Max(s.Length - 2, 0));
             }
             return s;
         }
@@ -329,7 +329,7 @@ namespace SyvoNo.Triglav
                 i++;
                 j++;
             }
-            return j == sLenB && sLenA >= sLenB || i == sLenA && !(sLenB < sLenA);
+            return j == sLenB && sLenA >= sLenB || i == sLenA && !(sLenB > sLenA);
         }
 
         /// <summary>
@@ -343,7 +343,7 @@ namespace SyvoNo.Triglav
                 i--;
                 j--;
             }
-            return j < 0 && a.Length >= b.Length || i < 0 && !(b.Length < a.Length);
+            return j < 0 && a.Length >= b.Length || i < 0 && !(b.Length > a.Length);
         }
 
         /// <summary>
@@ -600,7 +600,7 @@ namespace SyvoNo.Triglav
             {
                 string strNum;
 
-                strNum = FloorNameDefine.names[id].number.ToString("00");
+                strNum = Mathf.Abs(FloorNameDefine.names[id].number).ToString("00");
 
                 if (FloorNameDefine.names[id].number > 0)
                 {

@@ -340,8 +340,9 @@ namespace SyvoNo.Triglav
             {
                 if (items.ContainsKey(id))
                 {
+                    // An item with no stats for this class stays in the shared storage, as Other.
                     ItemStatsDataSet stats = items[id].getItemStats(pcClass);
-                    list.Add(new StorageDataSet(id, stats.itemType));
+                    list.Add(new StorageDataSet(id, stats != null ? stats.itemType : ItemType.Other));
                 }
             }
         }
@@ -402,7 +403,7 @@ namespace SyvoNo.Triglav
         public bool isNosave(Universe.PlayerClass playerClass)
         {
             ItemStatsDataSet stats = getItemStats(playerClass);
-            return CommonHelper.checkItemType(stats.itemType, ItemType.Nosave | ItemType.Freshy);
+            return stats == null || CommonHelper.checkItemType(stats.itemType, ItemType.Nosave | ItemType.Freshy);
         }
 
         /// <summary>
@@ -412,7 +413,7 @@ namespace SyvoNo.Triglav
         public bool cantStorageUpload(Universe.PlayerClass playerClass)
         {
             ItemStatsDataSet stats = getItemStats(playerClass);
-            return CommonHelper.checkItemType(stats.itemType, ItemType.Puppet | ItemType.Nosave | ItemType.Freshy | ItemType.NoStorage);
+            return stats == null || CommonHelper.checkItemType(stats.itemType, ItemType.Puppet | ItemType.Nosave | ItemType.Freshy | ItemType.NoStorage);
         }
     }
 

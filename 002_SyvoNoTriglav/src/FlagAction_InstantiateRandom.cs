@@ -124,8 +124,11 @@ namespace SyvoNo.Triglav {
                 GameObject go;
                 if ((this.prefabs != null) && (this.prefabs.Count > i)) {
                     go = FlagController.InstantiationPrefab (this.prefabs[i].prefab, this.positions[i].instName, this.positions[i].transform, null, this.transform, this.positions[i].worldPositionStays);
-                } else {
+                } else if ((this.defaultPrefabs != null) && (this.defaultPrefabs.Count > 0)) {
                     go = FlagController.InstantiationPrefab (randomPrefabSetSelect (this.defaultPrefabs, this.defaultsFullWeight).prefab, this.positions[i].instName, this.positions[i].transform, null, this.transform, this.positions[i].worldPositionStays);
+                } else {
+                    // With no default prefabs, the positions beyond the prefab list stay empty.
+                    continue;
                 }
                 //そのまま送信用に記録
                 FlagAction_InstantiateRandom[] fair = go.GetComponentsInChildren<FlagAction_InstantiateRandom> ();
@@ -149,7 +152,7 @@ namespace SyvoNo.Triglav {
         /// completion actions, tells the parent, and resets the counters so it can be run again.
         /// </summary>
         public void onCompleteInstantiateRandom () {
-            if (this.childInstantiateRandomCount >= this.onCompleteCallbackCount) {
+            if (this.onCompleteCallbackCount + 1 >= this.childInstantiateRandomCount) {
                 FlagController.doFlagActionDispatch (this._onCompleteActions, FlagControllerActionType.match);
                 if (this.parentInstantiateRandom) {
                     this.parentInstantiateRandom.onCompleteInstantiateRandom ();

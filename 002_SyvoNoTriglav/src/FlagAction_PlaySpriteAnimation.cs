@@ -2,7 +2,8 @@ using UnityEngine;
 
 namespace SyvoNo.Triglav {
     /// <summary>
-    /// Sets isPause to true on every assigned SpriteAnimation; null entries are skipped.
+    /// Sets isPause to false on every assigned SpriteAnimation, so it plays; null entries are
+    /// skipped.
     /// </summary>
     public class FlagAction_PlaySpriteAnimation : MonoBehaviour {	// 対象となるオブジェクトのSpriteAnimationを再生する。
 
@@ -12,7 +13,7 @@ namespace SyvoNo.Triglav {
             if (target != null && target.Length > 0) {
                 foreach (SpriteAnimation targetTrans in target) {
                     if (targetTrans != null) {
-                        targetTrans.isPause = true;
+                        targetTrans.isPause = false;
                     }
                 }
             }

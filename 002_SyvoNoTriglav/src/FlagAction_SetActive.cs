@@ -20,12 +20,12 @@ namespace SyvoNo.Triglav {
         public void actionProc() {
             if (targets != null && targets.Length > 0) {
                 foreach (FlagAction_SetActive_DataSet targetTrans in targets) {
-                    // The null check applies only to this whole-object branch.
+                    // Null targets are skipped.
                     if (!targetTrans.isOnlyChildren) {
                         if (targetTrans.target != null) {
                             targetTrans.target.SetActive(targetTrans.active);
                         }
-                    } else {
+                    } else if (targetTrans.target != null) {
                         // Iterating a Transform visits direct children only, not deeper ones.
                         foreach (Transform targetChild in targetTrans.target.transform) {
                             targetChild.gameObject.SetActive(targetTrans.active);

@@ -6,6 +6,7 @@ namespace SyvoNo.Triglav {
         /// <summary>
         /// Each entry sets one behaviour's enabled flag to the given value.
         /// </summary>
+        [System.Serializable]
         public struct FlagAction_SetEnable_DataSet {
             public MonoBehaviour target;
             public bool enable;

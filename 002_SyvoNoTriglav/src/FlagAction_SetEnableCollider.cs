@@ -6,6 +6,7 @@ namespace SyvoNo.Triglav {
         /// <summary>
         /// Toggles a 2D collider's enabled flag.
         /// </summary>
+        [System.Serializable]
         public struct FlagAction_SetEnableCollider_DataSet {
             public Collider2D target;
             public bool enable;

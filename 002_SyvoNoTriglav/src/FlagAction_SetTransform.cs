@@ -3,6 +3,7 @@ using UnityEngine;
 namespace SyvoNo.Triglav {
     public class FlagAction_SetTransform : MonoBehaviour {    // Transformを設定する。
 
+        [System.Serializable]
         public struct FlagAction_SetTransform_DataSet {
             public Transform target;
 
@@ -38,13 +39,13 @@ namespace SyvoNo.Triglav {
                         }
                         if (data.setRotation) {
                             if( data.rotationRelativeTo == Space.Self ) {
-                                // The angles are assigned here, then Rotate applies them once more
-                                // in the same space.
-                                data.target.localEulerAngles = data.rotationEulerAngles;
+                                // The rotation is cleared here, then Rotate applies the angles
+                                // once in the same space.
+                                data.target.localEulerAngles = Vector3.zero;
                             } else {
-                                data.target.eulerAngles = data.rotationEulerAngles;
+                                data.target.eulerAngles = Vector3.zero;
                             }
-                            // Example: with 0,0,90 in Self space, the result is 180 degrees about
+                            // Example: with 0,0,90 in Self space, the result is 90 degrees about
                             // z.
                             data.target.Rotate(data.rotationEulerAngles, data.rotationRelativeTo);
                         }

@@ -913,10 +913,9 @@ namespace SyvoNo.Triglav
                         int c = 0;
                         foreach (CharacterSummary data in sd.characters.Values)
                         {
-                            // Versions are captured on the first patch only, which works only
-                            // while patch 0 is not already applied; otherwise the entries stay
-                            // null.
-                            if (i == 0)
+                            // Versions are captured on the first patch not yet applied, so
+                            // later patches compare with the version from before this run.
+                            if (patchVersions[c] == null)
                             {
                                 patchVersions[c] = data.lastUpdateDataVersion;
                             }

@@ -333,38 +333,48 @@ namespace SyvoNo.Triglav
 			if (validPurchase) {
 				if (string.Equals (args.purchasedProduct.definition.id, productIDs["character_slot"].id, StringComparison.Ordinal)) {
 					if (!characterSlotAddPurchased()) {
+						return PurchaseProcessingResult.Pending;
 					}
 				} else if (string.Equals (args.purchasedProduct.definition.id, productIDs["reset_boost"].id, StringComparison.Ordinal)) {
 					if (!resetBoostByMoneyPurchased ()) {
+						return PurchaseProcessingResult.Pending;
 					}
 				} else if (string.Equals (args.purchasedProduct.definition.id, productIDs["resurrection"].id, StringComparison.Ordinal)) {
 					if (!resurrectionByMoneyPurchased ()) {
+						return PurchaseProcessingResult.Pending;
 					}
 				} else if (string.Equals (args.purchasedProduct.definition.id, productIDs["storage_slot05"].id, StringComparison.Ordinal)) {
 					if (!storgeAddSlotPurchased (5)) {
+						return PurchaseProcessingResult.Pending;
 					}
 				} else if (string.Equals(args.purchasedProduct.definition.id, productIDs["storage_slot10"].id, StringComparison.Ordinal)) {
 					if (!storgeAddSlotPurchased (10)) {
+						return PurchaseProcessingResult.Pending;
 					}
 				} else if (string.Equals(args.purchasedProduct.definition.id, productIDs["storage_slot20"].id, StringComparison.Ordinal)) {
 					if (!storgeAddSlotPurchased (20)) {
+						return PurchaseProcessingResult.Pending;
 					}
 				} else if (string.Equals(args.purchasedProduct.definition.id, productIDs["storage_slot30"].id, StringComparison.Ordinal)) {
 					if (!storgeAddSlotPurchased (30)) {
+						return PurchaseProcessingResult.Pending;
 					}
 				} else if (string.Equals(args.purchasedProduct.definition.id, productIDs["storage_slot50"].id, StringComparison.Ordinal)) {
 					if (!storgeAddSlotPurchased (50)) {
+						return PurchaseProcessingResult.Pending;
 					}
 				} else if (string.Equals (args.purchasedProduct.definition.id, productIDs["storage_slot100"].id, StringComparison.Ordinal)) {
 					if (!storgeAddSlotPurchased (100)) {
+						return PurchaseProcessingResult.Pending;
 					}
 				} else {
 					Debug.Log(string.Format("ProcessPurchase: FAIL. Unrecognized product: '{0}'", args.purchasedProduct.definition.id));
 				}
 
 
-				// Grant results are not checked here. Every validated purchase, including an
-				// unrecognized product, is recorded and then closed with Complete.
+				// A grant that fails leaves the purchase Pending, so the store delivers it again.
+				// Every other validated purchase, including an unrecognized product, is recorded
+				// and then closed with Complete.
 				PurchaseProcessComplete (args.purchasedProduct);
 
 			} else {
@@ -372,10 +382,11 @@ namespace SyvoNo.Triglav
 					resurrectionByMoneyPurchaseFaild (PurchaseFailureReason.SignatureInvalid);
 				}else if (string.Equals (args.purchasedProduct.definition.id, productIDs["reset_boost"].id, StringComparison.Ordinal)) {
 					resetBoostByMoneyPurchaseFaild (PurchaseFailureReason.SignatureInvalid);
+				}else {
+					OnPurchaseFailed (args.purchasedProduct, PurchaseFailureReason.SignatureInvalid);
 				}
 				// Pending leaves the transaction open in Unity IAP, so the store delivers it again
-				// later instead of closing it. Only the resurrection and reset-boost screens are
-				// told about the invalid signature.
+				// later instead of closing it. Every screen is told about the invalid signature.
 				return PurchaseProcessingResult.Pending;
 			}
 			

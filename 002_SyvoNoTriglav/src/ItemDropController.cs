@@ -21,7 +21,6 @@ namespace SyvoNo.Triglav
         public void init()
         {
             weightOverall = 0;
-            seasonalWeightOverall = 0;
 
             if (lists != null)
             {
@@ -34,9 +33,11 @@ namespace SyvoNo.Triglav
                 Array.Sort(lists, (a, b) => b.weight - a.weight);
             }
 
-            // Without a UIEventCardController, seasonalLists keeps its earlier value.
+            // Without a UIEventCardController, seasonalLists and their total keep their earlier
+            // values.
             if (UIEventCardController.instance != null)
             {
+                seasonalWeightOverall = 0;
                 var eventList = UIEventCardController.instance.getSeasonalItemDropList();
                 if (eventList != null && eventList.Count > 0)
                 {

@@ -26,12 +26,15 @@ namespace SyvoNo.Triglav {
         }
 
         private string[] getList() {
+            // The list is held in a local until it is returned, so a collection in between
+            // cannot take it.
+            string[] list = (listWR != null) ? listWR.Target as string[] : null;
             if(listWR == null) {
-                listWR = new System.WeakReference(textToList());
-            }else if(listWR.Target == null) {
-                listWR.Target = textToList();
+                listWR = new System.WeakReference(list = textToList());
+            }else if(list == null) {
+                listWR.Target = list = textToList();
             }
-            return listWR.Target as string[];
+            return list;
         }
 
         private string[] textToList() {

@@ -90,8 +90,8 @@ namespace SyvoNo.Triglav {
         }
 
         private void updateFocus() {
-            // Runs backwards so RemoveAt does not skip entries. An entry is dropped when its item
-            // is gone or its itemID is empty.
+            // Runs backwards so RemoveAt does not skip entries. An entry is dropped, with its
+            // finger, when its item is gone or its itemID is empty.
             for(int i = focusItems.Count - 1; i >= 0; i--) {
                 if(focusItems[i].item != null && !string.IsNullOrEmpty(focusItems[i].item.itemID)) {
                     if(focusItems[i].focus == null) {
@@ -106,6 +106,9 @@ namespace SyvoNo.Triglav {
                         }
                     }
                 }else {
+                    if(focusItems[i].focus != null) {
+                        Destroy(focusItems[i].focus);
+                    }
                     focusItems.RemoveAt(i);
                 }
             }

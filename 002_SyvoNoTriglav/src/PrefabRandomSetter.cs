@@ -32,8 +32,8 @@ namespace SyvoNo.Triglav
         private void doSet()
         {
             int count = instantiateCount.randomValue;
-            // A count of 0 also skips the fixed prefabs.
-            if (count > 0)
+            // A count of 0 still places the fixed prefabs.
+            if (count > 0 || fixedPrefabs.Length > 0)
             {
                 // Shuffles the inspector array in place, so the position order is different on
                 // each run.

@@ -64,6 +64,7 @@ namespace SyvoNo.Triglav
             else
             {
                 floorName = Universe.currentCharacterSaveData.lastFloorName;
+                enterIndex = Universe.currentCharacterSaveData.enterIndex;
             }
 
             StartCoroutine(doLoadFloor(floorName, enterIndex, Universe.currentCharacterSaveData.playerClass, isDebug));

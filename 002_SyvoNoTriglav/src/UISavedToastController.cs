@@ -16,6 +16,8 @@ namespace SyvoNo.Triglav {
 
         private void Awake () {
             _instance = this;
+            // A toast cut off by a scene change never completes, so a new instance unlocks.
+            isToasting = false;
 
             startPosition = this.transform.localPosition;
         }

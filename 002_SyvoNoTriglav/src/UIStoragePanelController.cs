@@ -249,7 +249,8 @@ namespace SyvoNo.Triglav
 			GameObject item = null;
 			string itemID = itemSet.itemID;
 
-			if(ItemLiblary.instance.items.ContainsKey(itemID))
+			// An item with no stats for this class is kept in the storage but not shown.
+			if(ItemLiblary.instance.items.ContainsKey(itemID) && ItemLiblary.instance.items[itemID].getItemStats(pcClass) != null)
 			{
 				item = Instantiate(itemTemplate, itemTemplate.transform.parent) as GameObject;
 

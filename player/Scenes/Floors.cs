@@ -111,14 +111,14 @@ namespace Triglav.Player
             return s;
         }
 
-        /// <summary>A zone tune that fades in on entering and out on leaving.</summary>
+        /// <summary>A zone tune that fades in (1 s) on entering and out (2 s) on leaving.</summary>
         static FlagAction_PlayBGM bgm(GameObject go, string clip)
         {
             FlagAction_PlayBGM play = go.AddComponent<FlagAction_PlayBGM>();
             play.bgm.audioClip = new AudioClip(clip, 8f);
             play.bgm.loop = true;
             play.bgm.fadeinTime = 1f;
-            play.bgm.fadeoutTime = 1f;
+            play.bgm.fadeoutTime = 2f;
             return play;
         }
 
@@ -267,20 +267,22 @@ namespace Triglav.Player
                 Kit.Prop(pots.transform, "GreenPot", 40f, 150f, 16f, 16f).transform
             };
 
-            // The scarecrow: a hint shows while a straw puppet is carried; using one stops it.
+            // The scarecrow: a hint shows while a straw puppet is carried; using one sets it
+            // swaying.
             GameObject scarecrow = Kit.Prop(t, "Scarecrow", -150f, 200f, 24f, 40f);
             SpriteAnimation sway = scarecrow.AddComponent<SpriteAnimation>();
             sway.frames = new[] { Kit.Sprite("Scarecrow0", 24f, 40f), Kit.Sprite("Scarecrow1", 24f, 40f) };
             sway.keyFrames = new int[0];
+            sway.isPause = true;
             GameObject hint = Kit.Obj(scarecrow.transform, "PuppetHint", 0f, 30f);
             hint.AddComponent<SpriteRenderer>().sprite = Kit.Sprite("PuppetHint", 16f, 16f);
             hint.SetActive(false);
             CheckPlayerItemUsingToAction puppet = scarecrow.AddComponent<CheckPlayerItemUsingToAction>();
             puppet.itemName = "StrawPuppet";
             puppet.isEquip = true;
-            FlagAction_PlaySpriteAnimation stop = scarecrow.AddComponent<FlagAction_PlaySpriteAnimation>();
-            stop.target = new[] { sway };
-            Kit.On(puppet, "m_Actions", stop.doPlayAnimationAction);
+            FlagAction_PlaySpriteAnimation play = scarecrow.AddComponent<FlagAction_PlaySpriteAnimation>();
+            play.target = new[] { sway };
+            Kit.On(puppet, "m_Actions", play.doPlayAnimationAction);
             Kit.On(puppet, "m_LoadActions", setActive(scarecrow, hint, true).doSetActiveAction);
             Kit.On(puppet, "m_UnloadActions", setActive(scarecrow, hint, false).doSetActiveAction);
         }

@@ -668,7 +668,12 @@ namespace UnityEngine
                 return list;
             }
             if (!t.IsSerializable) return s_Skip;
-            if (t.IsValueType) return v;
+            if (t.IsValueType)
+            {
+                // v is a boxed copy: its references are remapped in place.
+                copyFields(v, v, t, map);
+                return v;
+            }
             object obj = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
                 ? Activator.CreateInstance(t, true) : RuntimeHelpers.GetUninitializedObject(t);
             map[v] = obj;

@@ -1,4 +1,5 @@
 using System;
+using Triglav.Player;
 using UnityEngine;
 using Xunit;
 
@@ -78,6 +79,23 @@ namespace SyvoNo.Triglav.Tests
 
             Assert.True(Gatekeeper.removeCharacter("Core_Bob"));
             Assert.Null(Gatekeeper.loadCharacterSummary("Core_Bob"));
+        }
+
+        // Job 4's patches: one recorded on an earlier launch is not applied again, and a later
+        // new one still reaches a character older than it.
+        [Fact]
+        public void LaterPatchReachesOlderCharacterWhenTheFirstWasRecordedBefore()
+        {
+            PatchDataSet first = new PatchDataSet { patchID = "first", version = "1.0.1", list = Kit.Flags(Kit.Flag(40)) };
+            PatchDataSet second = new PatchDataSet { patchID = "second", version = "1.0.2", list = Kit.Flags(Kit.Flag(41)) };
+            Gatekeeper.allCharacterFlagsPatch(new[] { first });
+            CharacterSaveData data = newCharacter("Core_Old", Universe.PlayerClass.Axe);
+            Gatekeeper.allCharacterFlagsPatch(new[] { first, second });
+
+            System.Collections.BitArray flags = new System.Collections.BitArray(FlagController.flags.Length);
+            FlagController.convertStrToBitArray(Gatekeeper.loadCharacterData(data.id).flagData, flags);
+            Assert.False(flags.Get(40));
+            Assert.True(flags.Get(41));
         }
 
         // Job 19: the licence check result is stored encrypted; one dated in the future is

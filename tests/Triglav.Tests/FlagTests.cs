@@ -171,5 +171,57 @@ namespace SyvoNo.Triglav.Tests
             FlagController.SetFlags(FlagController.flags_work, list(pattern(1, 0b1, 0b1)));
             Assert.Equal(2, fired.Count);
         }
+
+        // A random spawner whose spawned prefab holds two nested spawners completes only when
+        // both of them have.
+        [Fact]
+        public void RandomSpawnerCompletesAfterEveryNestedSpawner()
+        {
+            GameObject pair = new GameObject("pair");
+            new GameObject("left").AddComponent<FlagAction_InstantiateRandom>().transform.SetParent(pair.transform);
+            new GameObject("right").AddComponent<FlagAction_InstantiateRandom>().transform.SetParent(pair.transform);
+            FlagAction_InstantiateRandom spawner = new GameObject("spawner").AddComponent<FlagAction_InstantiateRandom>();
+            spawner.positions = new List<FlagController_InstantiationPositionSet> { new FlagController_InstantiationPositionSet { transform = spawner.transform } };
+            spawner.prefabs = new List<FlagController_ShufflePrefabSet> { new FlagController_ShufflePrefabSet { prefab = pair } };
+            Engine.Step(0.02f);
+
+            spawner.doInstantiateRandomAction(FlagControllerActionType.match);
+            Engine.Step(0.02f);
+            FlagAction_InstantiateRandom[] nested = spawner.transform.GetChild(0).GetComponentsInChildren<FlagAction_InstantiateRandom>();
+            Assert.Equal(2, nested.Length);
+            nested[0].onCompleteInstantiateRandom();
+            Assert.False(spawner.isComplete);
+            nested[1].onCompleteInstantiateRandom();
+            Assert.True(spawner.isComplete);
+        }
+
+        // Transform, behaviour and collider settings survive the copy a prefab is instantiated
+        // from; a rotation is set once, not added twice.
+        [Fact]
+        public void SetTransformEnableAndColliderActionsWorkOnAnInstantiatedCopy()
+        {
+            GameObject target = new GameObject("target");
+            BoxCollider2D box = target.AddComponent<BoxCollider2D>();
+            box.enabled = false;
+            FlagAction_SetActive behaviour = target.AddComponent<FlagAction_SetActive>();
+            behaviour.enabled = false;
+            target.transform.localEulerAngles = new Vector3(0f, 0f, 30f);
+
+            GameObject lever = new GameObject("lever");
+            target.transform.SetParent(lever.transform);
+            lever.AddComponent<FlagAction_SetTransform>().targets = new[] { new FlagAction_SetTransform.FlagAction_SetTransform_DataSet { target = target.transform, setRotation = true, rotationEulerAngles = new Vector3(0f, 0f, 90f) } };
+            lever.AddComponent<FlagAction_SetEnable>().targets = new[] { new FlagAction_SetEnable.FlagAction_SetEnable_DataSet { target = behaviour, enable = true } };
+            lever.AddComponent<FlagAction_SetEnableCollider>().targets = new[] { new FlagAction_SetEnableCollider.FlagAction_SetEnableCollider_DataSet { target = box, enable = true } };
+
+            GameObject copy = Object.Instantiate(lever);
+            copy.GetComponent<FlagAction_SetTransform>().doSetTransformAction(FlagControllerActionType.match);
+            copy.GetComponent<FlagAction_SetEnable>().doSetEnableAction(FlagControllerActionType.match);
+            copy.GetComponent<FlagAction_SetEnableCollider>().doSetEnableColliderAction(FlagControllerActionType.match);
+            Transform copied = copy.transform.GetChild(0);
+            Assert.Equal(90f, copied.localEulerAngles.z, 3);
+            Assert.True(copied.GetComponent<FlagAction_SetActive>().enabled);
+            Assert.True(copied.GetComponent<BoxCollider2D>().enabled);
+            Assert.False(box.enabled);
+        }
     }
 }

@@ -190,9 +190,13 @@ namespace SyvoNo.Triglav.Tests
             Assert.False(slot(7).isEquip);
             Assert.False(slot(7).GetComponent<Toggle>().isOn);
 
-            // The puppet: used at once with its effect on the player, used up after its 60 s.
+            // The puppet: used at once with its effect on the player (the scarecrow starts
+            // swaying), used up after its 60 s.
+            SpriteAnimation sway = Game.find("floor00/Scarecrow").GetComponent<SpriteAnimation>();
+            Assert.True(sway.isPause);
             cmd("click " + Slot + "03");
             Assert.True(slot(3).isUse);
+            Assert.False(sway.isPause);
             Assert.Equal(defense + 2, stats.defense.mathTotal());
             Assert.NotNull(PlayerController.instance.GetComponentInChildren<ItemEffectController>());
             cmd("wait 61");
@@ -220,7 +224,7 @@ namespace SyvoNo.Triglav.Tests
             Assert.Equal(vitality + 5, stats.vitality.mathTotal());
 
             // The info panel: a locked potion is not used by a click; move it right; throw away
-            // the return scroll.
+            // the return scroll (and the finger focused on it).
             cmd("hold " + Slot + "02");
             string potion = cmd("show");
             Assert.Contains("Name: Potion", potion);
@@ -232,9 +236,14 @@ namespace SyvoNo.Triglav.Tests
             Assert.Equal("potion01", slot(3).itemID);
             cmd("click " + Game.pathOf(slot(3).gameObject));
             Assert.Equal("potion01", slot(3).itemID);
+            // A finger over the focused return scroll goes with the scroll.
+            Transform focus = Game.find("SystemRoot/Canvas/ItemFocus").transform;
+            focus.GetComponent<ItemFocusBlinkController>().doFocus("ReturnScroll");
+            Assert.Equal(1, focus.childCount);
             cmd("hold " + Game.pathOf(slot(4).gameObject));
             cmd("click " + Info + "InventoryButtons/Remove");
             Assert.Equal(-1, UIInventoryController.getItemByName("ReturnScroll"));
+            Assert.Equal(0, focus.childCount);
         }
 
         // Job 8: the merchant's rows show prices and sale tags; the return scroll is sold for the

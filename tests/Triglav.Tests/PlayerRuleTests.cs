@@ -96,6 +96,29 @@ namespace SyvoNo.Triglav.Tests
             Assert.Equal(0f, PlayerController.mathSpecialTime(s));
         }
 
+        // A move faces the axis it runs along; a character drawn by a plain sprite (no
+        // SpriteAnimation) turns too.
+        [Fact]
+        public void FacingFollowsTheMoveAxisAndTurnsPlainSprites()
+        {
+            Assert.Equal(CharacterAnimationController.DirectionState.Up, CharacterAnimationController.VectorToDirectionState(new Vector2(0.2f, 1f)));
+            Assert.Equal(CharacterAnimationController.DirectionState.Right, CharacterAnimationController.VectorToDirectionState(new Vector2(1f, -0.3f)));
+            Assert.Equal(CharacterAnimationController.DirectionState.Down, CharacterAnimationController.VectorToDirectionState(new Vector2(0f, -1f)));
+            Assert.Equal(CharacterAnimationController.DirectionState.Left, CharacterAnimationController.VectorToDirectionState(new Vector2(-1f, 0.2f)));
+
+            GameObject down = new GameObject("down"), up = new GameObject("up");
+            down.AddComponent<SpriteRenderer>().sprite = new Sprite("d");
+            up.AddComponent<SpriteRenderer>().sprite = new Sprite("u");
+            CharacterAnimationController anim = new GameObject("walker").AddComponent<CharacterAnimationController>();
+            anim.idleDown = down;
+            anim.idleUp = up;
+            Engine.Step(0.02f);
+            anim.directionState = CharacterAnimationController.DirectionState.Up;
+            Engine.Step(0.02f);
+            Assert.Empty(Engine.exceptions);
+            Assert.StartsWith("up", Assert.Single(anim.GetComponentsInChildren<SpriteRenderer>()).name);
+        }
+
         [Fact]
         public void SaveDataRoundTrip()
         {

@@ -260,5 +260,17 @@ namespace SyvoNo.Triglav.Tests
             Assert.Equal(1, Universe.getCharacterSlotCount());
             Assert.Empty(Gatekeeper.loadPurchaseCompleteList());
         }
+
+        // Job 11: a paid resurrection that arrives while no resurrection screen is open grants
+        // nothing, so it is neither recorded nor completed: the store keeps it to deliver again.
+        [Fact]
+        public void PaidPurchaseThatGrantsNothingIsLeftPending()
+        {
+            IAP_Manager iap = new GameObject("IAP").AddComponent<IAP_Manager>();
+            Product product = new Product { definition = new ProductDefinition { id = "com.syvono.triglav.resurrection" }, transactionID = "standin.1" };
+            product.receipt = UnityEngine.Purchasing.Security.CrossPlatformValidator.issue(product, Application.identifier);
+            Assert.Equal(PurchaseProcessingResult.Pending, iap.ProcessPurchase(new PurchaseEventArgs { purchasedProduct = product }));
+            Assert.Empty(Gatekeeper.loadPurchaseCompleteList());
+        }
     }
 }

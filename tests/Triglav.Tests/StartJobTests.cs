@@ -161,7 +161,8 @@ namespace SyvoNo.Triglav.Tests
         }
 
         // Job 4: Boot patches a save from before the patch (so no starter kit); floor changes save
-        // the character and its summary, and only a start floor moves the resume point.
+        // the character and its summary, and only a start floor moves the resume point, where
+        // the next play starts.
         [Fact]
         public void BootPatchesOlderSavesAndFloorChangesSaveCharacterAndSummary()
         {
@@ -182,6 +183,14 @@ namespace SyvoNo.Triglav.Tests
             arrive(Floors.Base);
             Assert.Equal(1, Gatekeeper.loadCharacterData(old.id).enterIndex);
             Assert.Equal(1, Gatekeeper.loadCharacterSummary("Veteran").enterIndex);
+
+            // Played again, the character starts at that saved entry.
+            cmd("key Escape");
+            ui("ExitDialog/OK");
+            cmd("wait 2");
+            sel("Slots/Slot1");
+            sel("CharacterPanel/Start");
+            Assert.Contains("on floor00 at (0,230)", cmd("wait 3") + Game.show());
         }
 
         // Job 5: cupboards open one at a time; stairs (with the save toast) and the return scroll
@@ -384,8 +393,8 @@ namespace SyvoNo.Triglav.Tests
             return Engine.allRoots().Any(r => r.GetComponentsInChildren<AudioSource>().Any(a => a.name.StartsWith(prefab) && a.isPlaying));
         }
 
-        // Job 16: the shop corner's tune fades in and, left, out; a cupboard plays a UI sound and
-        // the storage an effect sound.
+        // Job 16: the shop corner's tune fades in over its 1 s and, left, out over its 2 s; a
+        // cupboard plays a UI sound and the storage an effect sound.
         [Fact]
         public void ZoneTuneFadesInAndOutAndSoundsPlay()
         {
@@ -402,7 +411,9 @@ namespace SyvoNo.Triglav.Tests
             cmd("touch floor00/Plate");
             Assert.True(Engine.RunUntil(() => Universe.currentBGM == null, 5f));
             Assert.True(tune.volume < 1f);
-            cmd("wait 2");
+            cmd("wait 1.5");
+            Assert.True(tune != null && tune.volume > 0f);
+            cmd("wait 1");
             Assert.True(tune == null);
             cmd("touch floor00/CupboardA/Closed");
             Assert.True(Engine.RunUntil(() => playing("AudioUI"), 5f));
