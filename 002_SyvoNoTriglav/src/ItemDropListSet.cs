@@ -30,9 +30,11 @@ namespace SyvoNo.Triglav {
             // cannot take it.
             string[] list = (listWR != null) ? listWR.Target as string[] : null;
             if(listWR == null) {
-                listWR = new System.WeakReference(list = textToList());
+                list = textToList();
+                listWR = new System.WeakReference(list);
             }else if(list == null) {
-                listWR.Target = list = textToList();
+                list = textToList();
+                listWR.Target = list;
             }
             return list;
         }

@@ -165,13 +165,13 @@ namespace SyvoNo.Triglav
 		}
 
 		/// <summary>
-		/// True when the item may not go to the shared storage; an item unknown to the library, or
-		/// with no stats for the class, may not either.
+		/// True when the item may not go to the shared storage; an item unknown to the library may
+		/// not either (one with no stats for the class is refused by cantStorageUpload).
 		/// </summary>
 		public static bool checkCantStorageUpload(string itemID, Universe.PlayerClass playerClass)
 		{
 			ItemStatsDataSetClassSet itemSet;
-			if (string.IsNullOrEmpty(itemID) || !instance.items.TryGetValue(itemID, out itemSet) || itemSet.getItemStats(playerClass) == null)
+			if (string.IsNullOrEmpty(itemID) || !instance.items.TryGetValue(itemID, out itemSet))
 			{
 				return true;
 			}
