@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using RPGMapping;
 namespace SyvoNo.Triglav
 {
 	/// <summary>

@@ -1,4 +1,3 @@
-using Security;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.Purchasing;

@@ -1,4 +1,3 @@
-using Security;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;

@@ -1,8 +1,0 @@
-// The files name these namespaces in usings; nothing in them is used yet.
-namespace Security
-{
-}
-
-namespace RPGMapping
-{
-}
