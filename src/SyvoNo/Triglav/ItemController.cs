@@ -336,16 +336,16 @@ namespace SyvoNo.Triglav
 			{
 				UIRoot.updateHoldPointer(base.transform as RectTransform, toutchPos, true, 1.0f);
 
-				ItemInfoRequestOwer	youbiki	= ItemInfoRequestOwer.Inventory;
+				ItemInfoRequestOwer	requestOwner	= ItemInfoRequestOwer.Inventory;
 				if (UIShopPanelController.instance.isOpen)
 				{
-					youbiki	= ItemInfoRequestOwer.Trade;
+					requestOwner	= ItemInfoRequestOwer.Trade;
 				}
 				else if (UIStoragePanelController.instance.isOpen)
 				{
-					youbiki = ItemInfoRequestOwer.ToStorage;
+					requestOwner = ItemInfoRequestOwer.ToStorage;
 				}
-				UIItemInfoPanelController.instance.open(itemStats.id, youbiki, slotIndex, false, _isLock);
+				UIItemInfoPanelController.instance.open(itemStats.id, requestOwner, slotIndex, false, _isLock);
 
 				isOpenInfo	= false;
 			}
