@@ -936,12 +936,12 @@ namespace SyvoNo.Triglav
 
 				if (itemStats.speed_expOn != 0.0f)
 				{
-					hSpeedBasedOnExpAdd= pc.stats.speed.addBasedOnExpAdd(itemStats.speed_expOn * CommonStats.dTriglavSpeed, (int)Mathf.RoundToInt((itemStats.speed_expOn_expMax / CommonStats.dTriglavSpeed)));
+					hSpeedBasedOnExpAdd= pc.stats.speed.addBasedOnExpAdd(itemStats.speed_expOn * CommonStats.dTriglavSpeed, Mathf.RoundToInt((itemStats.speed_expOn_expMax / CommonStats.dTriglavSpeed)));
 				}
 
 				if (itemStats.speed_killOn != 0.0f)
 				{
-					hSpeedBasedOnKillAdd= pc.stats.speed.addBasedOnKillAdd(itemStats.speed_killOn * CommonStats.dTriglavSpeed, (int)Mathf.RoundToInt((itemStats.speed_killOn_killMax / CommonStats.dTriglavSpeed)));
+					hSpeedBasedOnKillAdd= pc.stats.speed.addBasedOnKillAdd(itemStats.speed_killOn * CommonStats.dTriglavSpeed, Mathf.RoundToInt((itemStats.speed_killOn_killMax / CommonStats.dTriglavSpeed)));
 				}
 
 
@@ -959,12 +959,12 @@ namespace SyvoNo.Triglav
 
 				if (itemStats.special_expOn != 0.0f)
 				{
-					hSpecialBasedOnExpAdd= pc.stats.special.addBasedOnExpAdd(Mathf.Round(itemStats.special_expOn * 0.0416f), (int)Mathf.RoundToInt((itemStats.special_expOn_expMax / 0.0416f)));
+					hSpecialBasedOnExpAdd= pc.stats.special.addBasedOnExpAdd(Mathf.Round(itemStats.special_expOn * 0.0416f), Mathf.RoundToInt((itemStats.special_expOn_expMax / 0.0416f)));
 				}
 
 				if (itemStats.special_killOn != 0.0f)
 				{
-					hSpecialBasedOnKillAdd= pc.stats.special.addBasedOnKillAdd(Mathf.Round(itemStats.special_killOn * 0.0416f), (int)Mathf.RoundToInt((itemStats.special_killOn_killMax / 0.0416f)));
+					hSpecialBasedOnKillAdd= pc.stats.special.addBasedOnKillAdd(Mathf.Round(itemStats.special_killOn * 0.0416f), Mathf.RoundToInt((itemStats.special_killOn_killMax / 0.0416f)));
 				}
 
 
