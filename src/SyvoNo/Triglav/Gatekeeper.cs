@@ -300,11 +300,11 @@ namespace SyvoNo.Triglav
             TimeSpan span = now - triglavTimeUpdatedTime;
             triglavTime = triglavTime.AddSeconds(span.TotalSeconds);
             triglavTimeUpdatedTime = now;
-            TimeSpan span2 = triglavTime - lastTrueTriglavTime;
+            TimeSpan sinceLastTrue = triglavTime - lastTrueTriglavTime;
             // Once a full day has passed since the last trusted time, the time is marked untrusted
             // and a new server check is started; the call from createTriglavTime is excluded so it
             // does not start itself again.
-            if (!isCallFromCreate && span2.Days >= 1)
+            if (!isCallFromCreate && sinceLastTrue.Days >= 1)
             {
                 isTriglavTime = false;
                 Universe.GlobalStartCoroutine(createTriglavTime());
