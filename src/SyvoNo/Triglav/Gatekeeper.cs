@@ -448,8 +448,8 @@ namespace SyvoNo.Triglav
             form.AddField(savedataKeyCodeFieldName, savedataUploadAccessCode);
             // A local copy of the packet is written before sending, so
             // uploadFaildRestoreFromBackup can bring the save back if the upload ends badly.
-            DataTransferBackupDataSet directory = new DataTransferBackupDataSet(email, string.Empty, deviceID, encedData);
-            uploadDataBackup(directory);
+            DataTransferBackupDataSet backup = new DataTransferBackupDataSet(email, string.Empty, deviceID, encedData);
+            uploadDataBackup(backup);
             using (UnityWebRequest www = UnityWebRequest.Post(savedataUploadServerURL, form))
             {
                 // The form is sent with a Content-Length instead of chunked encoding.
