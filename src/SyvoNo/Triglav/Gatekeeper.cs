@@ -955,9 +955,9 @@ namespace SyvoNo.Triglav
             // missing.
             if (patchedAry == null) return false;
 
-            foreach (var a in patchedAry)
+            foreach (var patchedID in patchedAry)
             {
-                if (a == patchID) return true;
+                if (patchedID == patchID) return true;
             }
 
             return false;
