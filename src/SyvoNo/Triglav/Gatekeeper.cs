@@ -1146,9 +1146,7 @@ namespace SyvoNo.Triglav
         public static bool loadCommonOnetime(string key)
         {
             int result = PlayerPrefs.GetInt(commonOnetimeKeyHead + key, 0);
-            bool boolResult = result > 0;
-
-            return boolResult;
+            return result > 0;
         }
         #endregion
         #region Google License Verification
