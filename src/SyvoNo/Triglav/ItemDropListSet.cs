@@ -41,8 +41,7 @@ namespace SyvoNo.Triglav {
 
         private string[] textToList() {
             // The text is trimmed first, so a trailing newline does not add an empty entry.
-            string[] list = listText.text.Trim().Split(new string[] { "\r\n" }, System.StringSplitOptions.None);
-            return list;
+            return listText.text.Trim().Split(new string[] { "\r\n" }, System.StringSplitOptions.None);
         }
 
         public string itemRoll() {
