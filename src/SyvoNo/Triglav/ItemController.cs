@@ -14,10 +14,6 @@ using Sirenix.OdinInspector;
 
 namespace SyvoNo.Triglav
 {
-	using UnityEngine;
-	using UnityEngine.EventSystems;
-	using UnityEngine.UI;
-
 	/// <summary>
 	/// One inventory slot. It owns the stat handles it added to the player on equip, hands them
 	/// back on unequip, and keeps the slot's equip, use and lock marks in step with those states.
