@@ -22,10 +22,10 @@ namespace SyvoNo.Triglav {
             _instance = this;
 
             _clips = new Dictionary<string, AudioClip>();
-            foreach(AudioClip i in audioClips) {
+            foreach(AudioClip clip in audioClips) {
                 // If names repeat, only the first clip in the array is kept.
-                if(_clips.ContainsKey(i.name) == false) {
-                    _clips.Add(i.name, i);
+                if(_clips.ContainsKey(clip.name) == false) {
+                    _clips.Add(clip.name, clip);
                 }
             }
         }
