@@ -27,15 +27,15 @@ namespace SyvoNo.Triglav
                 {
                     // The random partner can be i itself, in which case that target stays where it
                     // was.
-                    int targetsNum = Random.Range(0, targets.Length);
-                    if (targets[targetsNum] != null)
+                    int partnerIndex = Random.Range(0, targets.Length);
+                    if (targets[partnerIndex] != null)
                     {
-                        if (targetsNum != i)
+                        if (partnerIndex != i)
                         {
 
                             // 既存位置を使い回して、入れ替える
-                            var tmp = targets[targetsNum].position;
-                            targets[targetsNum].position = targets[i].position;
+                            var tmp = targets[partnerIndex].position;
+                            targets[partnerIndex].position = targets[i].position;
                             targets[i].position = tmp;
                         }
                     }
