@@ -80,8 +80,8 @@ namespace SyvoNo.Triglav
 
         private void instantiatePrefab(GameObject prefab, Vector3 position, Transform parent)
         {
-            var obj = Instantiate(prefab, position, Quaternion.identity, parent);
-            obj.name = prefab.name;
+            var instance = Instantiate(prefab, position, Quaternion.identity, parent);
+            instance.name = prefab.name;
         }
     }
 }

@@ -40,9 +40,9 @@ namespace SyvoNo.Triglav
 
         private void instantiatePrefab(PrefabSetterDataSet prefabSet, Transform parent)
         {
-            var obj = Instantiate(prefabSet.prefab, prefabSet.position.position, Quaternion.identity, parent);
+            var instance = Instantiate(prefabSet.prefab, prefabSet.position.position, Quaternion.identity, parent);
             // An empty instanceName falls back to the prefab name and drops the "(Clone)" suffix.
-            obj.name = (!string.IsNullOrEmpty(prefabSet.instanceName)) ? prefabSet.instanceName : prefabSet.prefab.name;
+            instance.name = (!string.IsNullOrEmpty(prefabSet.instanceName)) ? prefabSet.instanceName : prefabSet.prefab.name;
         }            
     }
 
