@@ -48,7 +48,7 @@ namespace SyvoNo.Triglav
 			if(transform.position != oldPosition)
 			{
 				CharacterAnimationController cac = GetComponent<CharacterAnimationController>();
-				int dir = Mathfx.VectorToDir4((transform.position - oldPosition).normalized, 3);
+				int dir = Mathfx.VectorToDir4((transform.position - oldPosition).normalized, (int)CharacterAnimationController.DirectionState.Down);
 				cac.directionState = (CharacterAnimationController.DirectionState)Enum.ToObject(typeof(CharacterAnimationController.DirectionState), dir);
 				oldPosition = transform.position;
 			}
