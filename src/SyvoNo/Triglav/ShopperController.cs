@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.Events;
 
 namespace SyvoNo.Triglav
-// MARK: Triglav-namespace
 {
 	public class ShopperController : MonoBehaviour
 	{

@@ -1,7 +1,6 @@
 using UnityEngine;
 
 namespace SyvoNo.Triglav
-// MARK: Triglav-namespace
 {
 	public class StorageController : MonoBehaviour
 	{
