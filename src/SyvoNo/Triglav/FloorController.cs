@@ -186,7 +186,7 @@ namespace SyvoNo.Triglav
             var player = rr.asset as GameObject;
 
             var name = player.name;
-            player = Instantiate(player) as GameObject;
+            player = Instantiate(player);
             // Instantiate appends "(Clone)"; restoring the prefab name keeps lookups by name
             // working.
             player.name = name;
@@ -228,7 +228,7 @@ namespace SyvoNo.Triglav
             {
                 // Parented to the main camera so the background follows the view instead of
                 // scrolling with the floor.
-                fixedBGInst = GameObject.Instantiate(StageRoot.instance.fixedBackgroundPrefab, Camera.main.transform) as GameObject;
+                fixedBGInst = GameObject.Instantiate(StageRoot.instance.fixedBackgroundPrefab, Camera.main.transform);
                 fixedBGInst.name = StageRoot.instance.fixedBackgroundPrefab.name;
                 fixedBGInst.transform.localPosition = new Vector3(fixedBGInst.transform.localPosition.x, fixedBGInst.transform.localPosition.y, fixedBGInst.transform.localPosition.z + fixedBGPosZ);
             }
