@@ -532,8 +532,8 @@ namespace SyvoNo.Triglav
             }
             foreach (IFlagAction action in actions.ToArray())
             {
-                UnityEngine.Object obj = action as UnityEngine.Object;
-                if (action == null || (!ReferenceEquals(obj, null) && obj == null))
+                UnityEngine.Object unityObject = action as UnityEngine.Object;
+                if (action == null || (!ReferenceEquals(unityObject, null) && unityObject == null))
                 {
                     continue;
                 }
