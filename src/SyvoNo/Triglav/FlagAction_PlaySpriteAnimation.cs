@@ -11,9 +11,9 @@ namespace SyvoNo.Triglav {
 
         protected void actionProc() {
             if (target != null && target.Length > 0) {
-                foreach (SpriteAnimation targetTrans in target) {
-                    if (targetTrans != null) {
-                        targetTrans.isPause = false;
+                foreach (SpriteAnimation spriteAnimation in target) {
+                    if (spriteAnimation != null) {
+                        spriteAnimation.isPause = false;
                     }
                 }
             }
