@@ -34,7 +34,7 @@ namespace SyvoNo.Triglav
 		#region  variable
 
 		static UICharacterSlotAddController _instance;
-		private string resurrectionLocalizedPrice;
+		private string characterSlotLocalizedPrice;
 
         #endregion
 		#region unity method
@@ -113,8 +113,8 @@ namespace SyvoNo.Triglav
             bool isCanPurchase = (IAP_Manager.instance.initialized && !IAP_Manager.instance.initFaild);
 
             // "character_slot" must match the product id known to IAP_Manager.
-            resurrectionLocalizedPrice = IAP_Manager.instance.getLocalizedPriceString("character_slot");
-            priceText.text = (isCanPurchase) ? resurrectionLocalizedPrice : selectOfflineText();
+            characterSlotLocalizedPrice = IAP_Manager.instance.getLocalizedPriceString("character_slot");
+            priceText.text = (isCanPurchase) ? characterSlotLocalizedPrice : selectOfflineText();
             okButton.interactable = isCanPurchase;
 
             if (!isCanPurchase)
