@@ -406,7 +406,7 @@ namespace SyvoNo.Triglav {
                     Gatekeeper.getSavedCharactersMaxFloorAndPlaytime (out maxStage, out playTime, out lastClearPlayTime);
 
                     for (int i = 1; i <= 7; i++) {
-                        DateTime setDt = nextnotice.AddDays ((double) i);
+                        DateTime setDt = nextnotice.AddDays (i);
                         EventCardDataSet eventData = this.getSeasonalEvent (setDt);
                         //季節限定を条件抜きで採択するかわからないので
                         if (eventData == null) { //なければその日のイベント
