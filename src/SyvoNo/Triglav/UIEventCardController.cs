@@ -417,9 +417,9 @@ namespace SyvoNo.Triglav {
                         if (eventData != null && checkClearFloor (maxStage, eventData.clear)) {
                             // Seconds from now until the notice; for example if it is 22:00 now,
                             // tomorrow at 5:55 is 28500 seconds away.
-                            var ms = (int) (setDt - triglavDT).TotalSeconds;
+                            var seconds = (int) (setDt - triglavDT).TotalSeconds;
                             string str = descriptionSelect (eventData);
-                            LocalNotificationManager.Register (Universe.instance.language, str, ms);
+                            LocalNotificationManager.Register (Universe.instance.language, str, seconds);
                         }
 
                     }
