@@ -136,7 +136,7 @@ namespace SyvoNo.Triglav
 		private Vector2 ScreenScale{
 			get{
 				if(canvasScaler == null){
-					canvasScaler = GetComponentInParent<CanvasScaler >() as CanvasScaler;
+					canvasScaler = GetComponentInParent<CanvasScaler >();
 				}
 				return Universe.UIScreenScale(canvasScaler);
 			}
