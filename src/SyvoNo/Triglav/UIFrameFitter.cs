@@ -19,7 +19,7 @@ namespace SyvoNo.Triglav
 		public RectTransform stageTouchArea;
 
 		/// <summary>
-		/// Heights applied to the stage touch area by changeStageTouchArea: the first when not
+		/// Bottom values applied to the stage touch area by changeStageTouchArea: the first when not
 		/// raised, the second when raised.
 		/// </summary>
 		private static float defaultStageTouchAreaBottom = 170f;
@@ -143,11 +143,11 @@ namespace SyvoNo.Triglav
 		}
 
 		public void changeStageTouchArea(bool isUp){
-			float l,t,w,h;
-			// Keeps left, top and width of the touch area and replaces only the height value.
-			CommonHelper.getRectTransformRect (stageTouchArea, out l, out t, out w, out h);
-			h = !isUp? defaultStageTouchAreaBottom: upStageTouchAreaBottom;
-			CommonHelper.setRectTransformRect (stageTouchArea, l,t,w,h);
+			float l,t,r,b;
+			// Keeps left, top and right of the touch area and replaces only the bottom value.
+			CommonHelper.getRectTransformRect (stageTouchArea, out l, out t, out r, out b);
+			b = !isUp? defaultStageTouchAreaBottom: upStageTouchAreaBottom;
+			CommonHelper.setRectTransformRect (stageTouchArea, l,t,r,b);
 		}
 	}
 }
