@@ -733,11 +733,11 @@ namespace SyvoNo.Triglav {
 			glowImage.color = glow;
 		}
 
-		private static void setupBasedOnParam (EncedLong xxxInst, float value, float valueMax, GameObject paramRoot, Dictionary<ItemParameterQuality, Color> paramColors) {
-			setupBasedOnParam(xxxInst, value, valueMax, paramRoot, paramColors, false);
+		private static void setupBasedOnParam (EncedLong counter, float value, float valueMax, GameObject paramRoot, Dictionary<ItemParameterQuality, Color> paramColors) {
+			setupBasedOnParam(counter, value, valueMax, paramRoot, paramColors, false);
 		}
 
-		private static void setupBasedOnParam (EncedLong xxxInst, float value, float valueMax, GameObject paramRoot, Dictionary<ItemParameterQuality, Color> paramColors, bool isColorInvert) {
+		private static void setupBasedOnParam (EncedLong counter, float value, float valueMax, GameObject paramRoot, Dictionary<ItemParameterQuality, Color> paramColors, bool isColorInvert) {
 
 			// A zero value hides the row, so every item field left at zero removes its row from
 			// the panel.
@@ -748,7 +748,7 @@ namespace SyvoNo.Triglav {
 
 				var gauge = paramRoot.GetComponentInChildren<UIBarGaugeController>();
 
-				var now = xxxInst.read();
+				var now = counter.read();
 				var max = value * valueMax;
 
 				// The gauge fills with the current counter over value * valueMax, clamped to 0..1.
