@@ -754,7 +754,7 @@ namespace SyvoNo.Triglav {
 				// The gauge fills with the current counter over value * valueMax, clamped to 0..1.
 				// For example 50 kills against 0.5 * 200 = 100 fills it halfway. A negative max
 				// clamps the gauge to 0.
-				gauge.quantity = Mathf.Clamp01((float)now/(float)max);
+				gauge.quantity = Mathf.Clamp01(now/max);
 
 				Color color;
 				if (value > 0) {
