@@ -1230,9 +1230,9 @@ namespace SyvoNo.Triglav {
 
 		public void setSellButtonInteractable (bool isInteractable) {
 			if (this.isSellButtonInteractable != isInteractable) {
-				var trendButton = getSellButton();
-				if (trendButton != null) {
-					trendButton.interactable = isInteractable;
+				var sellButton = getSellButton();
+				if (sellButton != null) {
+					sellButton.interactable = isInteractable;
 					this.isSellButtonInteractable = isInteractable;
 				}
 			}
