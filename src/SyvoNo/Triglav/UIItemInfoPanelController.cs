@@ -992,9 +992,9 @@ namespace SyvoNo.Triglav {
 					// Removal is allowed only for a chest that is present and does not
 					// force-disable disposal. The button is shown only while the chest view is
 					// open and chest deletion is enabled.
-					bool b = (this.treasuryBox == null || (this.treasuryBox != null && treasuryBox.isForceDisableDispose)) ? false : true;
+					bool isCanRemove = (this.treasuryBox == null || (this.treasuryBox != null && treasuryBox.isForceDisableDispose)) ? false : true;
 					button.gameObject.SetActive(UITreasuryBoxViewController.instance.isOpen && PlayerController.isEnableDeleteChest);
-					button.interactable = b;
+					button.interactable = isCanRemove;
 				}
 			}
 
