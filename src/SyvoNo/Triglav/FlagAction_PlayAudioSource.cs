@@ -43,24 +43,24 @@ namespace SyvoNo.Triglav {
 
         protected void actionProc() {
             if (target != null && target.Length > 0) {
-                foreach (FlagAction_PlayAudioSource.DataSet targetTrans in target) {
-                    if (targetTrans.target != null) {
-                        AudioSource[] audioSourceAry = targetTrans.target.GetComponents<AudioSource>();
+                foreach (FlagAction_PlayAudioSource.DataSet dataSet in target) {
+                    if (dataSet.target != null) {
+                        AudioSource[] audioSourceAry = dataSet.target.GetComponents<AudioSource>();
                         if (audioSourceAry != null && audioSourceAry.Length > 0) {
                             foreach (AudioSource audioSource in audioSourceAry) {
                                 // A random pitch is picked only when either bound differs from 1;
                                 // at 1/1 the source keeps its own pitch.
-                                if (targetTrans.pitchMin != 1f || targetTrans.pitchMax != 1f) {
-                                    audioSource.pitch = UnityEngine.Random.Range(targetTrans.pitchMin, targetTrans.pitchMax);
+                                if (dataSet.pitchMin != 1f || dataSet.pitchMax != 1f) {
+                                    audioSource.pitch = UnityEngine.Random.Range(dataSet.pitchMin, dataSet.pitchMax);
                                 }
                                 // Same rule for volume: both bounds at 1 keep the volume set on
                                 // the source.
-                                if (targetTrans.volumeScaleMin != 1 || targetTrans.volumeScaleMax != 1) {
-                                    audioSource.volume = UnityEngine.Random.Range(targetTrans.volumeScaleMin, targetTrans.volumeScaleMax);
+                                if (dataSet.volumeScaleMin != 1 || dataSet.volumeScaleMax != 1) {
+                                    audioSource.volume = UnityEngine.Random.Range(dataSet.volumeScaleMin, dataSet.volumeScaleMax);
                                 }
                                 // A delay of zero or below plays at once.
-                                if (targetTrans.delay > 0) {
-                                    audioSource.PlayDelayed(targetTrans.delay); 
+                                if (dataSet.delay > 0) {
+                                    audioSource.PlayDelayed(dataSet.delay); 
                                 } else {
                                     audioSource.Play();
                                 }

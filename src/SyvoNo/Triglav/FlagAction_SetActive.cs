@@ -19,16 +19,16 @@ namespace SyvoNo.Triglav {
 
         public void actionProc() {
             if (targets != null && targets.Length > 0) {
-                foreach (FlagAction_SetActive_DataSet targetTrans in targets) {
+                foreach (FlagAction_SetActive_DataSet dataSet in targets) {
                     // Null targets are skipped.
-                    if (!targetTrans.isOnlyChildren) {
-                        if (targetTrans.target != null) {
-                            targetTrans.target.SetActive(targetTrans.active);
+                    if (!dataSet.isOnlyChildren) {
+                        if (dataSet.target != null) {
+                            dataSet.target.SetActive(dataSet.active);
                         }
-                    } else if (targetTrans.target != null) {
+                    } else if (dataSet.target != null) {
                         // Iterating a Transform visits direct children only, not deeper ones.
-                        foreach (Transform targetChild in targetTrans.target.transform) {
-                            targetChild.gameObject.SetActive(targetTrans.active);
+                        foreach (Transform targetChild in dataSet.target.transform) {
+                            targetChild.gameObject.SetActive(dataSet.active);
                         }
                     }
                 }

@@ -17,10 +17,10 @@ namespace SyvoNo.Triglav {
 
         public void actionProc() {
             if (targets != null && targets.Length > 0) {
-                foreach (FlagAction_SetEnable_DataSet targetTrans in targets) {
+                foreach (FlagAction_SetEnable_DataSet dataSet in targets) {
                     // Null targets are skipped.
-                    if (targetTrans.target != null) {
-                        targetTrans.target.enabled = targetTrans.enable;
+                    if (dataSet.target != null) {
+                        dataSet.target.enabled = dataSet.enable;
                     }
                 }
             }

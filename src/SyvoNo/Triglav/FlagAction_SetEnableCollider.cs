@@ -16,10 +16,10 @@ namespace SyvoNo.Triglav {
 
         protected void actionProc() {
             if (targets != null && targets.Length > 0) {
-                foreach (FlagAction_SetEnableCollider_DataSet targetTrans in targets) {
+                foreach (FlagAction_SetEnableCollider_DataSet dataSet in targets) {
                     // Null colliders are skipped.
-                    if (targetTrans.target != null) {
-                        targetTrans.target.enabled = targetTrans.enable;
+                    if (dataSet.target != null) {
+                        dataSet.target.enabled = dataSet.enable;
                     }
                 }
             }
