@@ -166,72 +166,72 @@ namespace SyvoNo.Triglav
             switch(playerClass)
             {
                 case Universe.PlayerClass.Sword:
-                    experience_init = 0L;
-                    gold_init = 0L;
-                    kill_init = 0L;
-                    strength_init = 6;
-                    damage_low_init = 0;
-                    damage_high_init = 0;//加算上限値
-                    defense_init = 0;
-                    dexterity_init = 6;
-                    vitality_init = 100;//耐久
-                    leech_init = 0;//吸血
-                    reflect_init = 0;//反射
-                    luck_init = 1;
-                    speed_init = 5.7f;
-                    attackDistance_init = 42;
-                    attackTime_init = 18;
-                    special_init = 720;
-                    specialCharge_init = 1f;
-                    specialAtkDistAmp_init = 3f;
-                    specialDamageAmp_init = 1.5f;
-                    healSpeed_init = 15;
+                    experience_init = SwordMasterInitial.experience;
+                    gold_init = SwordMasterInitial.gold;
+                    kill_init = SwordMasterInitial.kill;
+                    strength_init = SwordMasterInitial.strength;
+                    damage_low_init = SwordMasterInitial.damageLow;
+                    damage_high_init = SwordMasterInitial.damageHigh;//加算上限値
+                    defense_init = SwordMasterInitial.defence;
+                    dexterity_init = SwordMasterInitial.dexterity;
+                    vitality_init = SwordMasterInitial.vitality;//耐久
+                    leech_init = SwordMasterInitial.leech;//吸血
+                    reflect_init = SwordMasterInitial.reflect;//反射
+                    luck_init = SwordMasterInitial.luck;
+                    speed_init = SwordMasterInitial.speed;
+                    attackDistance_init = SwordMasterInitial.attackDistance;
+                    attackTime_init = SwordMasterInitial.attackTime;
+                    special_init = SwordMasterInitial.special;
+                    specialCharge_init = SwordMasterInitial.specialCharge;
+                    specialAtkDistAmp_init = SwordMasterInitial.specialAtkDistAmp;
+                    specialDamageAmp_init = SwordMasterInitial.specialDamageAmp;
+                    healSpeed_init = SwordMasterInitial.healSpeed;
                 break;
 
                 case Universe.PlayerClass.Axe:                    
-                    experience_init = 0L;
-                    gold_init = 0L;
-                    kill_init = 0L;
-                    strength_init = 8;
-                    damage_low_init = 0;
-                    damage_high_init = 0;
-                    defense_init = 0;
-                    dexterity_init = 4;
-                    vitality_init = 120;
-                    leech_init = 0;
-                    reflect_init = 0;
-                    luck_init = 1;
-                    speed_init = 5.4f;
-                    attackDistance_init = 48;
-                    attackTime_init = 25;
-                    special_init = 720;
-                    specialCharge_init = 1f;
-                    specialAtkDistAmp_init = 3f;
-                    specialDamageAmp_init = 3f;
-                    healSpeed_init = 15;
+                    experience_init = AxeMasterInitial.experience;
+                    gold_init = AxeMasterInitial.gold;
+                    kill_init = AxeMasterInitial.kill;
+                    strength_init = AxeMasterInitial.strength;
+                    damage_low_init = AxeMasterInitial.damageLow;
+                    damage_high_init = AxeMasterInitial.damageHigh;
+                    defense_init = AxeMasterInitial.defence;
+                    dexterity_init = AxeMasterInitial.dexterity;
+                    vitality_init = AxeMasterInitial.vitality;
+                    leech_init = AxeMasterInitial.leech;
+                    reflect_init = AxeMasterInitial.reflect;
+                    luck_init = AxeMasterInitial.luck;
+                    speed_init = AxeMasterInitial.speed;
+                    attackDistance_init = AxeMasterInitial.attackDistance;
+                    attackTime_init = AxeMasterInitial.attackTime;
+                    special_init = AxeMasterInitial.special;
+                    specialCharge_init = AxeMasterInitial.specialCharge;
+                    specialAtkDistAmp_init = AxeMasterInitial.specialAtkDistAmp;
+                    specialDamageAmp_init = AxeMasterInitial.specialDamageAmp;
+                    healSpeed_init = AxeMasterInitial.healSpeed;
                 break;
 
                 case Universe.PlayerClass.Dagger:
-                    experience_init = 0L;
-                    gold_init = 0L;
-                    kill_init = 0L;
-                    strength_init = 4;
-                    damage_low_init = 0;
-                    damage_high_init = 0;
-                    defense_init = 0;
-                    dexterity_init = 8;
-                    vitality_init = 80;
-                    leech_init = 0;
-                    reflect_init = 0;
-                    luck_init = 1;
-                    speed_init = 6;
-                    attackDistance_init = 40;
-                    attackTime_init = 10;
-                    special_init = 720;
-                    specialCharge_init = 1f;
-                    specialAtkDistAmp_init = 1.8f;
-                    specialDamageAmp_init = 2f;
-                    healSpeed_init = 15;
+                    experience_init = DaggerMasterInitial.experience;
+                    gold_init = DaggerMasterInitial.gold;
+                    kill_init = DaggerMasterInitial.kill;
+                    strength_init = DaggerMasterInitial.strength;
+                    damage_low_init = DaggerMasterInitial.damageLow;
+                    damage_high_init = DaggerMasterInitial.damageHigh;
+                    defense_init = DaggerMasterInitial.defence;
+                    dexterity_init = DaggerMasterInitial.dexterity;
+                    vitality_init = DaggerMasterInitial.vitality;
+                    leech_init = DaggerMasterInitial.leech;
+                    reflect_init = DaggerMasterInitial.reflect;
+                    luck_init = DaggerMasterInitial.luck;
+                    speed_init = DaggerMasterInitial.speed;
+                    attackDistance_init = DaggerMasterInitial.attackDistance;
+                    attackTime_init = DaggerMasterInitial.attackTime;
+                    special_init = DaggerMasterInitial.special;
+                    specialCharge_init = DaggerMasterInitial.specialCharge;
+                    specialAtkDistAmp_init = DaggerMasterInitial.specialAtkDistAmp;
+                    specialDamageAmp_init = DaggerMasterInitial.specialDamageAmp;
+                    healSpeed_init = DaggerMasterInitial.healSpeed;
                 break;
 
                 default:
