@@ -142,11 +142,11 @@ namespace SyvoNo.Triglav
         /// </summary>
         public static string makeIV(string code_, int length_)
         {
-            int num = code_.Length;
+            int codeLength = code_.Length;
 
-            if (num > length_)
+            if (codeLength > length_)
             {
-                int pos = (num - length_) / 2;
+                int pos = (codeLength - length_) / 2;
                 return code_.Substring(pos, length_);
             }
             else
