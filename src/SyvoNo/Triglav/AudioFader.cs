@@ -99,8 +99,8 @@ namespace SyvoNo.Triglav {
         public static AudioFader create(AudioSource source, bool isBGM, float time, bool isFadeout, bool isSourceDestroyAfterFade, bool selfDestroyAfterFade) {
             AudioFader fader = null;
             if (source != null) {
-                GameObject obj = source.gameObject;
-                fader = obj.AddComponent<AudioFader>();
+                GameObject sourceObject = source.gameObject;
+                fader = sourceObject.AddComponent<AudioFader>();
                 fader.isSourceDestroyAfterFade = isSourceDestroyAfterFade;
                 fader.selfDestroyAfterFade = selfDestroyAfterFade;
                 addAudioFader(source, fader);
