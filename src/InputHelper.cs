@@ -9,8 +9,6 @@ public class InputHelper : MonoBehaviour
 
 	public static Touch[] GetTouches()
 	{
-		Touch[] touches = Input.touches;
-
-		return touches;
+		return Input.touches;
 	}
 }
