@@ -132,7 +132,7 @@ namespace SyvoNo.Triglav
 			var record = PlayerController.getRecord ();
 			// A time of 0 or less is shown as not achieved rather than as 00:00:00.
 			if (record.onTopOfTriglavTime > 0) {
-				var time = System.TimeSpan.FromSeconds ((double)record.onTopOfTriglavTime);
+				var time = System.TimeSpan.FromSeconds (record.onTopOfTriglavTime);
 				// Hours include whole days, so runs longer than 24 hours show as, for example,
 				// 26:05:09 instead of wrapping.
 				floor50TimeParam.text = string.Format ("{0:00}:{1:D2}:{2:D2}", time.Days * 24 + time.Hours, time.Minutes, time.Seconds);

@@ -150,7 +150,7 @@ namespace SyvoNo.Triglav
 	
 		GameObject createShopItem (string itemID, ItemStatsDataSet itemStats)
 		{
-			GameObject inst = Instantiate(itemTemplate, itemTemplate.transform.parent, false) as GameObject;
+			GameObject inst = Instantiate(itemTemplate, itemTemplate.transform.parent, false);
 			setItemDispDatas(inst, itemStats);
 			addButtonListener(itemID, inst);
 			inst.SetActive(true);

@@ -252,7 +252,7 @@ namespace SyvoNo.Triglav
 			// An item with no stats for this class is kept in the storage but not shown.
 			if(ItemLiblary.instance.items.ContainsKey(itemID) && ItemLiblary.instance.items[itemID].getItemStats(pcClass) != null)
 			{
-				item = Instantiate(itemTemplate, itemTemplate.transform.parent) as GameObject;
+				item = Instantiate(itemTemplate, itemTemplate.transform.parent);
 
 				var c = ItemLiblary.instance.items[itemID];
 				var stats = c.getItemStats(pcClass);

@@ -162,7 +162,7 @@ namespace SyvoNo.Triglav
 
 		private void doGoldPopup(int gold)
 		{
-			GameObject gp = Instantiate(goldPopupTemp) as GameObject;
+			GameObject gp = Instantiate(goldPopupTemp);
 			gp.transform.SetParent(transform.parent, false);
 			Text t = gp.GetComponentInChildren<Text>();
 			t.text = gold.ToString("#,0");
