@@ -62,7 +62,7 @@ namespace SyvoNo.Triglav
 
 		private StorageController owner;
 
-		private int slotCount = 15;
+		private int slotCount = UserCommonStatus.InitStorageSlotCount;
 
 		private List<StorageDataSet> _itemList = new List<StorageDataSet>();
 
@@ -191,7 +191,7 @@ namespace SyvoNo.Triglav
 		{
 			slotCount = Universe.getStorageSlotCount();
 			countText.text = _itemList.Count + "/" + slotCount.ToString();
-			if(200 - slotCount >= 5)
+			if(UserCommonStatus.StorageSlotMax - slotCount >= UIStorageExpansionPanelController.slotSellMin)
 			{
 				addSlotButton.gameObject.SetActive(true);
 			}
@@ -211,7 +211,7 @@ namespace SyvoNo.Triglav
 
 		private void setupTutorial()
 		{
-			bool isEnable = _itemList.Count == 0 && slotCount == 15;
+			bool isEnable = _itemList.Count == 0 && slotCount == UserCommonStatus.InitStorageSlotCount;
 			setTutorialEnable(isEnable);
 		}
 
@@ -431,7 +431,7 @@ namespace SyvoNo.Triglav
 
 			int emptyslots = slotCount - _itemList.Count;
 
-			if(slotCount < 200 &&
+			if(slotCount < UserCommonStatus.StorageSlotMax &&
 				emptyslots < slotCountEffectStartUnderEmptySlotCount)
 			{
 				countText.color = slotCountColorEffect.Evaluate(countColorEffect1AnimateTime);
