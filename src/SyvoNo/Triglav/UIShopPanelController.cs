@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using System.Collections.Generic;
 
 namespace SyvoNo.Triglav
-// MARK: Triglav-namespace
 {
 	/// <summary>
 	/// Merchant screen; rows are clones of a hidden template, and _uiItemList runs parallel to
@@ -175,8 +174,8 @@ namespace SyvoNo.Triglav
 		void setItemValue (GameObject item, ItemStatsDataSet itemStats)
 		{
 			long playerG = PlayerController.instance.stats.gold.read();
-			Text[] items = item.GetComponentsInChildren<Text>();
-			foreach (Text t in items) {
+			Text[] texts = item.GetComponentsInChildren<Text>();
+			foreach (Text t in texts) {
 				switch (t.name.ToLower()) {
 				case "name":
 					ItemLiblary.setItemDispName(t, itemStats);
@@ -212,8 +211,8 @@ namespace SyvoNo.Triglav
 			Text tag = null;
 			// Includes inactive objects because the tag's parent may be hidden from an earlier
 			// setup.
-			Text[] items = item.GetComponentsInChildren<Text>(true);	// disable objectも含む
-			foreach (Text t in items) {
+			Text[] texts = item.GetComponentsInChildren<Text>(true);	// disable objectも含む
+			foreach (Text t in texts) {
 				if (t.name.ToLower() == "tag") {
 					tag = t;
 					break;
