@@ -261,8 +261,6 @@ namespace SyvoNo.Triglav
 		/// </summary>
 		private void doResetLastingBuffs(System.Collections.BitArray flags)
 		{
-			Universe us = Universe.instance;
-
 			LastingBuffBase.BuffItemFlagIndexisDataSet[] buffItemFlags = ItemLiblary.instance.lastingBuffItems.buffItemsFlags;
 
 			foreach(LastingBuffBase.BuffItemFlagIndexisDataSet currentBuffData in buffItemFlags)
