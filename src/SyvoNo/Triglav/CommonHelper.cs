@@ -275,7 +275,7 @@ namespace SyvoNo.Triglav
         /// </summary>
         public static ItemType itemTypeMask(ItemType itemType, ItemType mask)
         {
-            return EnumConverter.ToEnum<ItemType>((ItemType)((int)itemType & ~(int)mask));
+            return (ItemType)((int)itemType & ~(int)mask);
         }
 
         /// <summary>

@@ -1,5 +1,4 @@
 using UnityEngine;
-using System;
 
 namespace SyvoNo.Triglav
 {
@@ -49,7 +48,7 @@ namespace SyvoNo.Triglav
 			{
 				CharacterAnimationController cac = GetComponent<CharacterAnimationController>();
 				int dir = Mathfx.VectorToDir4((transform.position - oldPosition).normalized, (int)CharacterAnimationController.DirectionState.Down);
-				cac.directionState = (CharacterAnimationController.DirectionState)Enum.ToObject(typeof(CharacterAnimationController.DirectionState), dir);
+				cac.directionState = (CharacterAnimationController.DirectionState)dir;
 				oldPosition = transform.position;
 			}
 		}
