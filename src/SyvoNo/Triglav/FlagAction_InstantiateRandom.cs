@@ -96,10 +96,10 @@ namespace SyvoNo.Triglav {
                 // reach the full weight.
                 fullWeight += 1;
                 int sum = fullWeight;
-                int result = UnityEngine.Random.Range (1, fullWeight);
+                int roll = UnityEngine.Random.Range (1, fullWeight);
                 for (int i = prefabs.Count - 1; i >= 0; i--) {
                     sum -= prefabs[i].weight;
-                    if (sum <= result) {
+                    if (sum <= roll) {
                         selectedIndex = i;
                         break;
                     }
@@ -131,8 +131,8 @@ namespace SyvoNo.Triglav {
                     continue;
                 }
                 //そのまま送信用に記録
-                FlagAction_InstantiateRandom[] fair = go.GetComponentsInChildren<FlagAction_InstantiateRandom> ();
-                foreach (FlagAction_InstantiateRandom childAction in fair) {
+                FlagAction_InstantiateRandom[] childSpawners = go.GetComponentsInChildren<FlagAction_InstantiateRandom> ();
+                foreach (FlagAction_InstantiateRandom childAction in childSpawners) {
                     if (childAction != null) {
                         childAction.parentInstantiateRandom = this;
                         hasChild = true;

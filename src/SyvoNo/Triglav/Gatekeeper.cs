@@ -988,11 +988,11 @@ namespace SyvoNo.Triglav
 
         public static void saveBackupNextEnableUploadDateTime()
         {
-            DateTime nextDateTimeOverlay = getTriglavTime();
+            DateTime nextEnableUploadDateTime = getTriglavTime();
             // Uploads are blocked for seven days from the current game time, stored as a general
             // date text that TryParse reads back below.
-            nextDateTimeOverlay = nextDateTimeOverlay.AddDays(7);
-            PlayerPrefs.SetString(backup_NextEnableUploadDateTimeKey, nextDateTimeOverlay.ToString("G"));
+            nextEnableUploadDateTime = nextEnableUploadDateTime.AddDays(7);
+            PlayerPrefs.SetString(backup_NextEnableUploadDateTimeKey, nextEnableUploadDateTime.ToString("G"));
         }
 
         public static void deleteBackupNextEnableUploadDateTime()
